@@ -1,0 +1,75 @@
+using System;
+using Evvador.Interfaces;
+using Evvador.Nullables;
+
+namespace Evvador
+{
+	public class Coordinate : ICoordinate
+	{
+        private double m_latitude;
+        public double Latitude
+        {
+            get { return m_latitude; }
+            set { m_latitude = value; }
+        }
+
+        private double m_longitude;
+        public double Longitude
+        {
+            get { return m_longitude; }
+            set { m_longitude = value; }
+        }        
+
+        public Coordinate(double latitude, double longitude)
+        {
+            m_latitude = latitude;
+            m_longitude = longitude;
+        }
+
+        /// <summary>
+        /// "0.0###" gives one to four decimals: 47.606209 prints as "47.6062" and 10 as "10.0".
+        /// </summary>
+        public override string ToString()
+        {
+            return String.Format("Latitude: {0}; Longitude {1}",
+                m_latitude.ToString("0.0###"), m_longitude.ToString("0.0###"));
+        }
+
+        public static ICoordinate Empty
+        {
+            get { return NullCoordinate.Instance; }
+        }
+
+        public static ICoordinate FromString(string lat, string lon)
+        {
+            return new Coordinate(Convert.ToDouble(lat), Convert.ToDouble(lon));
+        }
+
+        /// <summary>
+        /// Expects "lat,lon", such as "47.6,-122.3". Parts after the second comma are ignored.
+        /// </summary>
+        public static ICoordinate FromString(string input)
+        {
+            string[] coords = input.Split(',');
+            return FromString(coords[0], coords[1]);
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (ReferenceEquals(this, obj)) return true;
+            Coordinate tc = obj as Coordinate;
+            if (tc == null) return false;
+            return (Equals(this.m_latitude, tc.Latitude) && Equals(this.m_longitude, tc.Longitude));
+        }
+
+        public bool IsNull
+        {
+            get
+            {
+                if (this is NullCoordinate)
+                    return true;
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using Evvador.Interfaces;
+
+namespace Evvador
+{
+    public class Mercator
+    {
+		const double c_earthRadiusKm = 6376.5;
+
+    	public static int[] GetPixelVector(ICoordinate coord1, ICoordinate coord2, int tileSize, int degreePixels)
+		{
+			int[] i1 = GetPosition(coord1, tileSize, degreePixels );
+			int[] i2 = GetPosition(coord2, tileSize, degreePixels );
+
+			int x = i1[0]  - i2[0];
+			int y = i1[1] - i2[1];
+
+			return new int[] {x, y};
+		}
+
+		private static int[] GetPosition(ICoordinate coord, int tileSize, int degreePixels)
+		{
+			int[] vt = GetTileXY(coord, tileSize, degreePixels);
+			int[] vp = GetPixelCoords(coord, tileSize, degreePixels);
+
+			int x = tileSize * vt[0] + vp[0];
+			int y = tileSize * vt[1] + vp[1];
+
+			return new int[] { x, y};
+		}
+		
+		public static ICoordinate Shift(ICoordinate origin, int brng, int pixels, int degreePixels)
+		{
+			// calculates the latitude for a given pixel shift on a given map and latitude.
+			double dist = ((double)pixels * MetresPerPixel(degreePixels, origin.Latitude)) / 1000;
+
+			double lat1 = (origin.Latitude * (Math.PI / 180));
+			double lon1 = (origin.Longitude * (Math.PI / 180));
+            
+			double lat2 = Math.Asin(Math.Sin(lat1) * Math.Cos(dist / c_earthRadiusKm) + Math.Cos(lat1) * Math.Sin(dist / c_earthRadiusKm) * Math.Cos(brng * (Math.PI / 180)));
+			double lon2 = lon1 + Math.Atan2(Math.Sin(brng * (Math.PI / 180)) * Math.Sin(dist / c_earthRadiusKm) * Math.Cos(lat1),
+   				         Math.Cos(dist / c_earthRadiusKm) - Math.Sin(lat1) * Math.Sin(lat2));
+
+			return new Coordinate( lat2 * (180 / Math.PI) , lon2 * (180 / Math.PI) );
+		}
+		
+		public static ICoordinate Move(ICoordinate origin, int x, int y, int degreePixels)
+		{
+			// this is the new hypotenuse value
+			double hyp = Math.Sqrt( Math.Pow(x, 2) + Math.Pow(y, 2) );
+
+			int brng = 36; 
+
+			return Shift(origin, brng, (int)hyp, degreePixels);
+		}
+
+		public static double MetresPerPixel(int degreePixels, double lat)
+		{
+			return 156543.04 * Math.Cos(lat * (Math.PI/180)) / degreePixels;
+		}
+       
+        public static ICoordinateRectangle GetBoundingBox(ICoordinate coord, int width, int height, int degreePixels)
+        {
+           	double posInc = 1.0 / degreePixels;
+			ICoordinate nwPoint = new Coordinate(coord.Latitude - posInc * height / 2, coord.Longitude - posInc * width / 2);
+			ICoordinate sePoint = new Coordinate(coord.Latitude + posInc * height / 2, coord.Longitude + posInc * width / 2);
+			return new CoordinateRectangle(nwPoint, sePoint);
+        }
+
+        public static int[] GetTileXY(ICoordinate coordinate, int tileSize, int degreePixels)
+        {
+			double[] vals = GetNormalisedPixelCoords(coordinate, tileSize, degreePixels);
+			return new int[] { ConvertToTile(vals[0], tileSize), ConvertToTile(vals[1], tileSize) };
+        }
+
+        public static int[] GetPixelCoords(ICoordinate coordinate, int tileSize, int degreePixels)
+        {
+			double[] vals = GetNormalisedPixelCoords(coordinate, tileSize, degreePixels);
+			return new int[] { ConvertToPixel(vals[0], tileSize), ConvertToPixel(vals[1], tileSize) };
+        }
+
+        static double[] GetNormalisedPixelCoords(ICoordinate coordinate, int tileSize, int degreePixels)
+        {
+            int degreeLonPixels = tileSize * degreePixels;
+            int degreeLatPixels = degreeLonPixels;
+            
+	        double lat = coordinate.Latitude;
+	        double lon = coordinate.Longitude;
+
+	        double pi = Math.PI;
+	        double latrads = lat * pi / 180;
+	        double fromtan = Math.Tan(latrads / 2.0 + pi / 4.0);
+	        double l = Math.Log(fromtan);
+	        double yOffset = degreeLonPixels / 2.0;
+	        double l1 = l * degreeLonPixels;
+	        double l2 = 1 / (2 * pi);
+	        double l3 = l1 * l2;
+	        double y = yOffset - l3;
+	        double lonoff = lon * (pi / 180);
+	        double xOffset = degreeLatPixels / 2.0;
+	        double xdeg = degreeLatPixels / (2 * pi);
+	        double radsx = lonoff * xdeg;
+	        double x = xOffset + radsx;
+	        double[] val = new double[] {x, y};
+
+            return val;
+        }
+
+        private static int ConvertToTile(double l, int tileSize)
+        {
+	        int vari = (int) l;
+	        int tile = 0;
+	        if (vari > tileSize)
+	        {
+		        tile = vari / tileSize;
+	        }
+	        return tile;
+        }
+
+        private static int ConvertToPixel(double l, int tileSize)
+        {
+	        int res = (int) l;
+	        if (res > tileSize)
+	        {
+		        res = res % tileSize;
+	        }
+	        return res;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Globalization;
+using Evvador.Interfaces;
+
+namespace Evvador.MeldaZa
+{
+    public class MeldaZaVersionInfoDeserializer : IStreamDeserializer
+    {
+        #region IDeserializer Members
+
+        public object Deserialize(Stream stream)
+        {
+            StreamReader sr = new StreamReader(stream);
+            IVersionInfo ret = VersionInfo.Empty;
+
+            while (!sr.EndOfStream)
+            {
+                // Each non-empty line replaces the previous result, so the last one wins. With no
+                // such line, VersionInfo.Empty is returned.
+                string line = Convert.ToString(sr.ReadLine().Trim(), CultureInfo.InvariantCulture);
+                if (line.Length > 0)
+                {
+                    // Each line needs at least two quoted fields separated by "," and optional
+                    // whitespace: the version, then the download link.
+                    string[] split = Regex.Split(line, "\\\",\\s*\\\"");
+
+                    ret = VersionInfo.FromString(split[0].Replace("\"", "").Trim());
+                    ret.Url = split[1].Replace("\"", "").Trim();
+                }
+            }
+            sr.Close();
+            return ret;
+        }
+
+        #endregion
+    }
+}

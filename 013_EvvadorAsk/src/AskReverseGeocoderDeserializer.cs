@@ -1,0 +1,39 @@
+using System.IO;
+using System.Collections.Generic;
+using System.Xml;
+using Evvador.Interfaces;
+
+namespace Evvador.Ask
+{
+    public class AskReverseGeocoderDeserializer : IStreamDeserializer
+    {
+        #region IStreamDeserializer Members
+        public object Deserialize(Stream stream)
+        {
+            StreamReader r = new StreamReader(stream);
+
+            XmlDocument doc = new XmlDocument();
+            // With no resolver, external DTDs and entities named in the reply are not fetched.
+            doc.XmlResolver = null;
+            doc.Load(r);
+            r.Close();
+
+            IList<IAddress> result = new List<IAddress>();
+
+            // Only the first Match anywhere in the reply is used; later matches are ignored.
+            XmlNode m = doc.SelectSingleNode("//Match");
+            if (m != null)
+            {
+                IAddress na = new Address();
+
+                na.Street = m.SelectSingleNode("Addr").InnerText;
+
+                result.Add(na);
+            }
+
+            // An empty list, never null, when nothing matched.
+            return result;
+        }
+        #endregion
+    }
+}
