@@ -1,4 +1,3 @@
-using Evvador.Common;
 using Evvador.Interfaces;
 using GeoFramework;
 using GeoFramework.Gps.Nmea;
@@ -168,7 +167,7 @@ namespace Evvador.Gps
                 // Settings and state are recorded only after a successful start. A failed start
                 // leaves IsStarted and DeviceSettings unchanged.
                 m_gpsSettings = settings;
-                m_state = GpsDeviceState.Started;
+                m_state = GpsDeviceState.Connected;
             }
             catch (IOException ioe)
             {

@@ -1,7 +1,6 @@
 using System;
 using Evvador.Interfaces;
 using System.Runtime.CompilerServices;
-using Evvador.Common;
 using Evvador.RIL;
 using Evvador.Nullables;
 
@@ -144,11 +143,11 @@ namespace Evvador.Gps
 
         private void FixObtained(object sender, EventArgs e)
         {
-            FixState = GpsFixState.Valid;
+            FixState = GpsFixState.Obtained;
         }
         private void FixLost(object sender, EventArgs e)
         {
-            FixState = GpsFixState.Invalid;
+            FixState = GpsFixState.Lost;
         }
 
         public void ConfigChanged(object sender, ConfigEventArgs e)
@@ -172,7 +171,7 @@ namespace Evvador.Gps
         {
             // Runs on a timer thread. The cell tower is used whenever GPS is unconfigured or has
             // no valid fix.
-            if (!m_gpsSettings.IsConfigured || FixState != GpsFixState.Valid)
+            if (!m_gpsSettings.IsConfigured || FixState != GpsFixState.Obtained)
                 LocationFromCellTower();
         }
 

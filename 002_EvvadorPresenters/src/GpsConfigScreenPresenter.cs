@@ -88,12 +88,12 @@ namespace Evvador.Presenters
                 }
 
                 //change the mode
-                m_screen.Mode = string.IsNullOrEmpty( settings.DeviceName ) ? GpsMode.ComPort : GpsMode.Device;
+                m_screen.Mode = string.IsNullOrEmpty( settings.DeviceName ) ? GpsMode.ManualConfig : GpsMode.AutoConfig;
             }
             else //manual
             {
                 // If the engine is not running, the screen defaults to port mode.
-                m_screen.Mode = GpsMode.ComPort;
+                m_screen.Mode = GpsMode.ManualConfig;
             }
         }
 
@@ -118,11 +118,11 @@ namespace Evvador.Presenters
             List<string> errors = new List<string>();
             // SelectedDevice, ComPort and BaudRate must not be null, since Equals is called on
             // them.
-            if ( m_screen.Mode == GpsMode.Device && m_screen.SelectedDevice.Equals( string.Empty ) )
+            if ( m_screen.Mode == GpsMode.AutoConfig && m_screen.SelectedDevice.Equals( string.Empty ) )
             {
                 errors.Add( "You must select a device from the list" );
             }
-            if ( m_screen.Mode == GpsMode.ComPort )
+            if ( m_screen.Mode == GpsMode.ManualConfig )
             {
                 if ( m_screen.ComPort.Equals( string.Empty ) )
                     errors.Add( "You must select a COM Port" );
@@ -140,11 +140,11 @@ namespace Evvador.Presenters
                 return;
 
             IGpsSettings settings = new GpsSettings();
-            if ( m_screen.Mode == GpsMode.Device )
+            if ( m_screen.Mode == GpsMode.AutoConfig )
             {
                 settings.DeviceName = m_screen.SelectedDevice;
             }
-            else if ( m_screen.Mode == GpsMode.ComPort )
+            else if ( m_screen.Mode == GpsMode.ManualConfig )
             {
                 // The device name is cleared so these port settings are the ones that apply.
                 settings.DeviceName = string.Empty;
@@ -180,7 +180,7 @@ namespace Evvador.Presenters
         #region Location observer methods
         public void LocationChanged( object sender, LocationChangedEventArgs e )
         {
-            if( e.Target == LocationChangedItem.GpsDevice )
+            if( e.Target == LocationChangedItem.DeviceName )
             {
                 // Only device detections are listed. Position fixes are ignored here.
                 m_screen.AddDevice( e.DeviceName );

@@ -4,7 +4,6 @@ using Evvador.Interfaces;
 using Evvador.Presenters.Interfaces;
 using Evvador.Mapping;
 using Evvador.Core;
-using Evvador.IO;
 using Evvador.Managers;
 
 namespace Evvador.Presenters
@@ -35,7 +34,7 @@ namespace Evvador.Presenters
 		private IMapSettings m_mapSettings = MapSettings.Empty;
 		private ITrackable m_trackingSubject = null;
 		private IPerson m_me = new Person();
-		private TrackerMode m_trackerMode = TrackerMode.FollowMe;
+		private TrackerMode m_trackerMode = TrackerMode.Self;
         /// <summary>
         /// Pixel threshold: a move under this on both axes only redraws overlays, with no new tile
         /// fetch.
@@ -70,13 +69,13 @@ namespace Evvador.Presenters
         public void EndTracking()
         {
             m_trackingSubject = null;
-            m_trackerMode = TrackerMode.FollowMe;
+            m_trackerMode = TrackerMode.Self;
             RefreshMap();
         }
 
         public void Track( ITrackable subject, int zoom )
         {
-            m_trackerMode = TrackerMode.Track;
+            m_trackerMode = TrackerMode.Subject;
             m_trackingSubject = subject;
             // Overlays are drawn even when FetchMap returns early, for example with no map
             // service.
@@ -188,9 +187,9 @@ namespace Evvador.Presenters
         private void RefreshMap()
         {
             // Track mode needs a non-null subject. EndTracking clears both together.
-            if( m_trackerMode == TrackerMode.Track )
+            if( m_trackerMode == TrackerMode.Subject )
                 FetchMap( m_trackingSubject.LastKnownLocation.Coordinate, m_mapZoom );
-            else if( m_trackerMode == TrackerMode.FollowMe && !m_me.LastKnownLocation.Coordinate.IsNull )
+            else if( m_trackerMode == TrackerMode.Self && !m_me.LastKnownLocation.Coordinate.IsNull )
                 FetchMap( m_me.LastKnownLocation.Coordinate, m_mapZoom == m_mapSettings.StartupZoomLevel ? 1 : m_mapZoom );
             else
             {
@@ -291,7 +290,7 @@ namespace Evvador.Presenters
 
             // A 240 px half-side at 10 m/px gives 2.4 km, so a marker counts when its distance is
             // under MarkerRadiusKm + 2.4.
-            return GeoMath.Distance( coordinate, m_mapOrigin, DistanceUnits.Kilometres ) < Config.MapSettings.MarkerRadiusKm + maxMetresFromCenter / 1000;
+            return GeoMath.Distance( coordinate, m_mapOrigin, DistanceUnits.Kilometers ) < Config.MapSettings.MarkerRadiusKm + maxMetresFromCenter / 1000;
         }
 
         public int[] GetPixelVectorFromOriginOffsetFromCenter( ICoordinate coordinate )
@@ -356,7 +355,7 @@ namespace Evvador.Presenters
             if ( !e.Person.LastKnownLocation.IsNull ) //only update the last position if their not null
             {
                 // Contacts are matched by Name, not by reference.
-                if ( m_trackerMode == TrackerMode.Track && m_trackingSubject.Name == e.Person.Name )
+                if ( m_trackerMode == TrackerMode.Subject && m_trackingSubject.Name == e.Person.Name )
                     m_trackingSubject.LastKnownLocation = e.Person.LastKnownLocation;
 
                 //refresh when the contact gps location is not null
@@ -367,11 +366,11 @@ namespace Evvador.Presenters
         public void LocationChanged( object sender, LocationChangedEventArgs e )
         {
             // Only GPS fixes move the user's marker. Other targets are ignored.
-            if( e.Target == LocationChangedItem.Gps )
+            if( e.Target == LocationChangedItem.Location )
             {
                 m_me.LastKnownLocation = e.Location;
                 //refresh only when following my own position
-                if( m_trackerMode == TrackerMode.FollowMe ) RefreshMap();
+                if( m_trackerMode == TrackerMode.Self ) RefreshMap();
             }
         }
 

@@ -140,23 +140,23 @@ namespace Evvador.Presenters
 
         public void LocationChanged(object sender, LocationChangedEventArgs e)
         {
-            if (e.Target == LocationChangedItem.UserLocation)
+            if (e.Target == LocationChangedItem.Location)
             {
                 // Logs longitude before latitude.
-                Debug.WriteLine(string.Format("New location: {0}, {1}", e.Location.Longitude, e.Location.Latitude));
+                Debug.WriteLine(string.Format("New location: {0}, {1}", e.Location.Coordinate.Longitude, e.Location.Coordinate.Latitude));
 
                 m_screen.SetLocation(e.Location);
             }
 
-            else if (e.Target == LocationChangedItem.UserHeading)
+            else if (e.Target == LocationChangedItem.Bearing)
             {
             }
 
-            else if (e.Target == LocationChangedItem.Direction)
+            else if (e.Target == LocationChangedItem.Bearing)
             {
             }
 
-            else if (e.Target == LocationChangedItem.Device)
+            else if (e.Target == LocationChangedItem.State)
             {
                 var message = string.Format("GPS {0}", e.DeviceState.ToString().ToLower());
                 // Device state changes stay visible for 5 s, fix changes for 2 s.
@@ -168,7 +168,7 @@ namespace Evvador.Presenters
                 var message = string.Format("GPS fix {0}", e.FixState.ToString().ToLower());
                 m_screen.AddNotification(message, TimeSpan.FromSeconds(2));
 
-                if (e.FixState == GpsFixState.Error)
+                if (e.FixState == GpsFixState.Lost)
                 {
                     // A fix error clears the position so the map stops showing the last one.
                     m_screen.SetLocation(Location.Empty);

@@ -32,7 +32,7 @@ namespace Evvador.Presenters
             this.InitializeGpsSettings();
             this.InitializeSmsSettings();
 
-            this.ShowStep(WizardSteps.Step1);
+            this.ShowStep(WizardSteps.Welcome);
         }
 
         private void InitializeTerms()
@@ -105,28 +105,28 @@ namespace Evvador.Presenters
             var errors = new List<string>();
 
 
-            if (m_currentStep == WizardSteps.Step1)
+            if (m_currentStep == WizardSteps.Welcome)
             {
                 if (!m_screen.AcceptTerms)
                 {
                     errors.Add("Please read and accept the terms of service.");
                 }
             }
-            else if (m_currentStep == WizardSteps.Step2)
+            else if (m_currentStep == WizardSteps.Gps)
             {
                 if (m_screen.GpsEnabled && !Config.GpsSettings.IsConfigured)
                 {
                     errors.Add("Please configure your GPS device");
                 }
             }
-            else if (m_currentStep == WizardSteps.Step3)
+            else if (m_currentStep == WizardSteps.Maps)
             {
                 if (string.IsNullOrEmpty(m_screen.SelectedMappingProvider))
                 {
                     errors.Add("Please select a mapping provider");
                 }
             }
-            else if (m_currentStep == WizardSteps.Step4)
+            else if (m_currentStep == WizardSteps.Services)
             {
                 foreach (var webService in Config.WebServices.Values)
                 {
@@ -136,7 +136,7 @@ namespace Evvador.Presenters
                     }
                 }
             }
-            else if (m_currentStep == WizardSteps.Step5)
+            else if (m_currentStep == WizardSteps.Sms)
             {
                 if (m_screen.EnableSmsInterceptor && (m_screen.SmsInterceptorPassphase == string.Empty))
                 {
@@ -159,23 +159,23 @@ namespace Evvador.Presenters
 
             switch (m_currentStep)
             {
-                case WizardSteps.Step1:
-                    ShowStep(WizardSteps.Step2);
+                case WizardSteps.Welcome:
+                    ShowStep(WizardSteps.Gps);
                     break;
-                case WizardSteps.Step2:
-                    ShowStep(WizardSteps.Step3);
+                case WizardSteps.Gps:
+                    ShowStep(WizardSteps.Maps);
                     break;
-                case WizardSteps.Step3:
-                    ShowStep(WizardSteps.Step4);
+                case WizardSteps.Maps:
+                    ShowStep(WizardSteps.Services);
                     break;
-                case WizardSteps.Step4:
-                    ShowStep(WizardSteps.Step5);
+                case WizardSteps.Services:
+                    ShowStep(WizardSteps.Sms);
                     break;
-                case WizardSteps.Step5:
+                case WizardSteps.Sms:
                     this.Finish();
                     break;
                 default:
-                    ShowStep(WizardSteps.Step1);
+                    ShowStep(WizardSteps.Welcome);
                     break;
             }
         }
@@ -229,20 +229,20 @@ namespace Evvador.Presenters
         {
             switch (m_currentStep)
             {
-                case WizardSteps.Step2:
-                    ShowStep(WizardSteps.Step1);
+                case WizardSteps.Gps:
+                    ShowStep(WizardSteps.Welcome);
                     break;
-                case WizardSteps.Step3:
-                    ShowStep(WizardSteps.Step2);
+                case WizardSteps.Maps:
+                    ShowStep(WizardSteps.Gps);
                     break;
-                case WizardSteps.Step4:
-                    ShowStep(WizardSteps.Step3);
+                case WizardSteps.Services:
+                    ShowStep(WizardSteps.Maps);
                     break;
-                case WizardSteps.Step5:
-                    ShowStep(WizardSteps.Step4);
+                case WizardSteps.Sms:
+                    ShowStep(WizardSteps.Services);
                     break;
                 default:
-                    ShowStep(WizardSteps.Step1);
+                    ShowStep(WizardSteps.Welcome);
                     break;
             }
         }

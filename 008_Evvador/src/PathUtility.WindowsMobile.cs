@@ -32,11 +32,11 @@ namespace Evvador
             string appDirPath = Path.GetDirectoryName(AssemblyCodeBase);
 
 
-            // Off WinCE, GetDirectoryName leaves a "file:\" prefix from the code base URI. It is
-            // stripped so a plain path is returned.
+            // Off WinCE, GetDirectoryName leaves the code base URI's "file:\" (Windows) or "file:"
+            // (Mono) prefix. It is stripped so a plain path is returned.
             if (Environment.OSVersion.Platform != PlatformID.WinCE)
             {
-                appDirPath = appDirPath.Replace(@"file:\", "");
+                appDirPath = appDirPath.Replace(@"file:\", "").Replace("file:", "");
             }
             return appDirPath;
         }

@@ -75,7 +75,7 @@ namespace Evvador
 
             var httpRequestInfo = new HttpRequestInfo(url, cmdInfo.HttpMethod);
 
-            if (cmdInfo.HttpMethod == HttpMethod.POST)
+            if (cmdInfo.HttpMethod == HttpMethod.Post)
             {
                 var enc = new System.Text.ASCIIEncoding();
                 var sb = new StringBuilder();

@@ -130,7 +130,7 @@ namespace Evvador.Services
                     // Distance is in miles, so Radius is too. With Radius 0.5 and 0.3 miles moved,
                     // the command is skipped.
                     double dist = GeoMath.Distance(lastCmd.Args.Location.Coordinate, e.Location.Coordinate,
-                                                   DistanceUnits.Miles);
+                                                   DistanceUnits.StatuteMiles);
                     result &= dist > cmdInfo.Radius;
 
                     break;

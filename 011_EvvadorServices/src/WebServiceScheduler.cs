@@ -151,7 +151,7 @@ namespace Evvador.Services
 
         public void MapChanged(object sender, MapChangedEventArgs e)
         {
-            if (e.Target == MapChangedItem.View)
+            if (e.Target == MapChangedItem.MapInfo)
             {
                 m_mapInfo = e.MapInfo;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using Evvador.Interfaces;
-using Evvador.Interfaces.Epl;
-using Evvador.Interfaces.Geographic;
 
 namespace Evvador.Yahoo
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Forms;
 using Evvador.AppShell;
-using Evvador.AppShell.Messaging;
-using Evvador.Core.Configuration;
-using Evvador.Core.IOC;
 using Evvador.Interfaces;
+using Evvador.WindowsMobile6.Standard;
 
 namespace Evvador.WindowsMobile6.Professional
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Evvador.AppShell;
 using Evvador.Presenters.Interfaces;
-using Evvador.AppShell.Utilities;
 using Evvador.Interfaces;
 
 namespace Evvador.WindowsMobile6.Professional
@@ -402,21 +401,21 @@ namespace Evvador.WindowsMobile6.Professional
         public void ShowStep(WizardSteps step)
         {
             // Back is disabled only on the first step.
-            mnuBack.Enabled = (step == WizardSteps.FirstStep ? false : true);
+            mnuBack.Enabled = (step == WizardSteps.Welcome ? false : true);
             // The fifth step is the last, so Next reads "Finish" there.
-            mnuNext.Text = (step == WizardSteps.FifthStep ? "Finish" : "Next >>");
+            mnuNext.Text = (step == WizardSteps.Sms ? "Finish" : "Next >>");
             switch (step)
             {
-                case WizardSteps.SecondStep:
+                case WizardSteps.Gps:
                     tabControl.SelectedIndex = 1;
                     break;
-                case WizardSteps.ThirdStep:
+                case WizardSteps.Maps:
                     tabControl.SelectedIndex = 2;
                     break;
-                case WizardSteps.FourthStep:
+                case WizardSteps.Services:
                     tabControl.SelectedIndex = 3;
                     break;
-                case WizardSteps.FifthStep:
+                case WizardSteps.Sms:
                     tabControl.SelectedIndex = 4;
                     break;
                 // Any step not listed, FirstStep included, shows the first tab.

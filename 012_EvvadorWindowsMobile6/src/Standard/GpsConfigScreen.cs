@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Evvador.AppShell;
-using Evvador.Controls.WindowsMobile;
 using Evvador.Interfaces;
 using Evvador.Presenters.Interfaces;
 
@@ -53,7 +52,7 @@ namespace Evvador.WindowsMobile6.Standard
         /// </summary>
         public Presenters.Interfaces.GpsMode Mode
         {
-            get { return Presenters.Interfaces.GpsMode.Manual; }
+            get { return Presenters.Interfaces.GpsMode.ManualConfig; }
             set {
             }
         }
@@ -137,8 +136,8 @@ namespace Evvador.WindowsMobile6.Standard
         {
             // Auto enables only the device list, and Manual enables only port and baud. Any other
             // mode disables all three.
-            lstDevices.Enabled = (mode == Presenters.Interfaces.GpsMode.Auto);
-            cmbPort.Enabled = cmbBaud.Enabled = (mode == Presenters.Interfaces.GpsMode.Manual);
+            lstDevices.Enabled = (mode == Presenters.Interfaces.GpsMode.AutoConfig);
+            cmbPort.Enabled = cmbBaud.Enabled = (mode == Presenters.Interfaces.GpsMode.ManualConfig);
         }
 
         public List<string> ValidationErrors

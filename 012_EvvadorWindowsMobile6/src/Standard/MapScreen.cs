@@ -60,7 +60,7 @@ namespace Evvador.WindowsMobile6.Standard
 			miniMapControl.ScrollSize = 0;
 			miniMapControl.ShowMaximize = true;
 			miniMapControl.ShowMinimize = false;
-			miniMapControl.MarkerStyle = MarkerStyle.Marker;
+			miniMapControl.MarkerStyle = MarkerStyle.Small;
 			miniMapControl.ShowCopyright = false;
 
 			miniMapControl.SetBorderColor(Color.DarkGray);
@@ -225,6 +225,11 @@ namespace Evvador.WindowsMobile6.Standard
 			m_presenter.ShowPreferences();
 		}
 
+		private void menuAbout_Click(object sender, EventArgs e)
+		{
+			m_presenter.ShowAbout();
+		}
+
 		/// <summary>
 		/// Gets the presenter for the main map control.
 		/// </summary>
@@ -359,6 +364,7 @@ namespace Evvador.WindowsMobile6.Standard
 			// menuAbout
 			// 
 			this.menuAbout.Text = "About";
+			this.menuAbout.Click += new System.EventHandler(this.menuAbout_Click);
 			// 
 			// menuPreferences
 			// 

@@ -1,13 +1,9 @@
 using System;
 using System.Windows.Forms;
 using Evvador.AppShell;
-using Evvador.Core.WindowsMobile;
 using Evvador.Interfaces;
-using Evvador.Interfaces.WindowsMobile;
-using Evvador.Presenters.WindowsMobile;
 using Evvador.Presenters.Interfaces;
 using Evvador.WindowsMobile;
-using OpenNETCF.Threading;
 
 namespace Evvador.WindowsMobile6.Standard
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Evvador.AppShell;
-using Evvador.Controls.WindowsMobile;
 using Evvador.Interfaces;
 using Evvador.Presenters;
 using Evvador.Presenters.Interfaces;

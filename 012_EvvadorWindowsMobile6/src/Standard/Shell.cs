@@ -6,6 +6,7 @@ using Evvador.Presenters.Interfaces;
 using Evvador.WindowsMobile;
 using OpenNETCF;
 using OpenNETCF.Reflection;
+using Evvador.WindowsMobile6.Professional;
 
 namespace Evvador.WindowsMobile6.Standard
 {
@@ -13,7 +14,7 @@ namespace Evvador.WindowsMobile6.Standard
 	{
 		private CellEventManager m_cellEventManager = null;
 
-		public override void RegisterPlatformDependencies(OpenNETCF.SimpleDependencyResolver resolver)
+		public override void RegisterPlatformDependencies(SimpleDependencyResolver resolver)
 		{
 			// Exit disposes this manager, so Exit relies on this method having run first.
 			m_cellEventManager = new CellEventManager();
@@ -37,6 +38,7 @@ namespace Evvador.WindowsMobile6.Standard
 			ipc.RegisterPresenter(typeof(ServiceConfigScreenPresenter), typeof(ServiceConfigScreen));
 			ipc.RegisterPresenter(typeof(FriendFinderScreenPresenter), typeof(FriendFinderScreen));
             ipc.RegisterPresenter(typeof(CommandConfigScreenPresenter), typeof(CommandConfigScreen));
+			ipc.RegisterPresenter(typeof(AboutScreenPresenter), typeof(AboutScreen));
 			return ipc;
 		}
 

@@ -81,6 +81,35 @@ namespace Evvador.Windows.Controls
 
         bool IView.Visible { get { return this.Visible; } set { this.Visible = value; } }
 
+        private string m_title = "Evvador";
+        public string Title
+        {
+            get { return m_title; }
+            set { m_title = value; }
+        }
+
+        /// <summary>
+        /// A control has no window of its own: closing hides it and tells the Closing subscribers.
+        /// </summary>
+        public void Close()
+        {
+            this.Hide();
+            if (Closing != null)
+            {
+                Closing();
+            }
+        }
+
+        public void ShowDialog()
+        {
+            this.Show();
+        }
+
+        public void ExceptionThrown(Exception ex)
+        {
+            MessageBox.Show(ex.Message);
+        }
+
         #endregion //IView Members
 
         #endregion //Methods

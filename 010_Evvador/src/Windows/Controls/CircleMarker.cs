@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Evvador.Interfaces;
-using Evvador.Resources.Interfaces.WindowsMobile;
 namespace Evvador.Windows.Controls
 {
     /// <summary>
@@ -101,7 +100,7 @@ namespace Evvador.Windows.Controls
                 g.Clear(TransparentColor);
                 // A null Person throws here. A null LastKnownLocation fails the type test and
                 // draws blue.
-                if (m_person.LastKnownLocation is Evvador.Interfaces.WindowsMobile.GpsLocation)
+                if (m_person.LastKnownLocation is GpsLocation)
                 {
                     // The 8x8 ellipse leaves a 2-pixel key-coloured margin at right and bottom.
                     // Those pixels are skipped, so the dot appears one pixel up and left of

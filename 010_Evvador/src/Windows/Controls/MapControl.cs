@@ -428,6 +428,22 @@ namespace Evvador.Windows.Controls
             }
         }
         
+        /// <summary>
+        /// A person gets a pin with a bubble, or a dot on a small map; a geotag gets a note.
+        /// </summary>
+        private IMarker CreateMarker(IOverlay overlay)
+        {
+            if (overlay is IPerson)
+            {
+                if (m_markerStyle == MarkerStyle.Small)
+                    return new CircleMarker(this, (IPerson)overlay);
+                return new PersonMarker(this, (IPerson)overlay);
+            }
+            if (overlay is IGeoTag)
+                return new NoteMarker(this, (IGeoTag)overlay);
+            return overlay.Marker;
+        }
+
         public void SetZoom(int level)
         {
             m_presenter.SetZoom(level);

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using Evvador.Controls;
 using Evvador.Interfaces;
 
 namespace Evvador.Windows.Controls

@@ -4,8 +4,6 @@ using System.Drawing.Imaging;
 using System.Threading;
 using System.Windows.Forms;
 using Evvador.Interfaces;
-using Evvador.Interfaces.WindowsMobile;
-using Evvador.Resources.Interfaces.WindowsMobile;
 
 namespace Evvador.Windows.Controls
 {

@@ -1,0 +1,58 @@
+// The web stand-in for the Virtual Earth tile servers (any host under virtualearth.net, e.g.
+// r0.ortho.tiles.virtualearth.net): GET /tiles/{r|a|h}{quadkey}.{png|jpeg}[?g=..] answers a drawn
+// tile for the quadkey. The settings' provider Url template is
+// http://r0.ortho.tiles.virtualearth.net/tiles/r{0}.png?g=45 (VirtualEarthMapService puts the
+// quadkey in {0}).
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Text.RegularExpressions;
+
+namespace Evvador.Web
+{
+    public class VirtualEarthHost : WebHost
+    {
+        private static readonly Regex s_path = new Regex(@"^/tiles/([rah])([0-3]{0,24})\.(png|jpeg|jpg|gif)$");
+        private TileDrawer m_drawer;
+
+        public VirtualEarthHost(TileDrawer drawer)
+        {
+            m_drawer = drawer;
+        }
+
+        public override bool Serves(string host)
+        {
+            return host == "virtualearth.net" || host.EndsWith(".virtualearth.net");
+        }
+
+        public override void Handle(WebExchange exchange)
+        {
+            Match m = s_path.Match(exchange.Path);
+            if (!m.Success)
+            {
+                exchange.SendText(404, "Expected /tiles/{r|a|h}{quadkey}.png");
+                return;
+            }
+            string style = m.Groups[1].Value;
+            string quadkey = m.Groups[2].Value;
+
+            // One digit per level, most significant first: bit 1 is x, bit 2 is y.
+            int z = quadkey.Length, x = 0, y = 0;
+            foreach (char digit in quadkey)
+            {
+                int d = digit - '0';
+                x = (x << 1) | (d & 1);
+                y = (y << 1) | ((d >> 1) & 1);
+            }
+
+            Color background = style == "a" ? Color.FromArgb(214, 226, 206)
+                             : style == "h" ? Color.FromArgb(226, 220, 206)
+                             : Color.FromArgb(224, 234, 246);
+            bool jpeg = m.Groups[3].Value.StartsWith("j");
+            byte[] image = m_drawer.Draw(z, x, y, background,
+                                         "VE " + (quadkey.Length > 0 ? quadkey : "(root)"),
+                                         string.Format("z/x/y {0}/{1}/{2}  {3}", z, x, y, style == "a" ? "aerial" : style == "h" ? "hybrid" : "road"),
+                                         jpeg ? ImageFormat.Jpeg : ImageFormat.Png);
+            exchange.Send(200, jpeg ? "image/jpeg" : "image/png", image);
+        }
+    }
+}
