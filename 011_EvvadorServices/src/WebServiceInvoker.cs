@@ -107,6 +107,8 @@ namespace Evvador.Services
                     return new WebServiceEventFinderCommand(cmdInfo, this.WebService, m_logger);
                 case "webserviceversioncheckercommand":
                     return new WebServiceVersionCheckerCommand(cmdInfo, this.WebService, m_logger);
+                case "webservicetagfindercommand":
+                    return new WebServiceTagFinderCommand(cmdInfo, this.WebService, m_logger);
             }
 
 
