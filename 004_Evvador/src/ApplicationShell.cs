@@ -32,6 +32,7 @@ namespace Evvador
         private ILocationEngine m_locationEngine;
         private ContactManager m_contactManager;
         private GeoTagManager m_tagManager;
+        private bool m_tornDown;
 
         private IConfigEventPublisher m_configManager;
 		private VersionInfo m_appVers = VersionInfo.Empty;
@@ -163,6 +164,11 @@ namespace Evvador
 
 		private void TearDown()
 		{
+			// Desktop Windows Forms raise the map screen's Closing again from Application.Exit,
+			// which runs Exit a second time; the managers are torn down once.
+			if (m_tornDown)
+				return;
+			m_tornDown = true;
             m_locationEngine.Dispose();
             m_contactManager.Dispose();
             m_tagManager.Dispose();

@@ -55,6 +55,7 @@ namespace Evvador.WindowsMobile
         {
             if (m_receiver != null)
                 m_receiver.Dispose();
+            m_receiver = null;
         }
     }
 
