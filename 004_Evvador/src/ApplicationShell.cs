@@ -152,6 +152,10 @@ namespace Evvador
 		
 		private void mapScreen_Closing()
 		{
+			// Desktop Windows Forms raise the map screen's Closing again from Application.Exit;
+			// that second close must not run Exit again.
+			if (m_tornDown)
+				return;
 			Exit();
 		}
 		
@@ -164,8 +168,7 @@ namespace Evvador
 
 		private void TearDown()
 		{
-			// Desktop Windows Forms raise the map screen's Closing again from Application.Exit,
-			// which runs Exit a second time; the managers are torn down once.
+			// The managers are torn down once, however often Exit runs.
 			if (m_tornDown)
 				return;
 			m_tornDown = true;
