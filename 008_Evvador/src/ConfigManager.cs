@@ -103,6 +103,8 @@ namespace Evvador
             // The encrypted file is copied to memory first because the writer below truncates the
             // same file. The copy is both the read source and the rollback image.
             MemoryStream memoryStream = StreamUtility.CopyToMemoryStream(fileStreamReader);
+            // Closed before the writer opens the same file, which a shared-read handle refuses.
+            fileStreamReader.Close();
 
             // Read the copy from its first byte.
             memoryStream.Seek(0, SeekOrigin.Begin);
@@ -203,6 +205,8 @@ namespace Evvador
         {
             FileStream fileStreamReader = GetFileStreamReader();
             MemoryStream memoryStream = StreamUtility.CopyToMemoryStream(fileStreamReader);
+            // Closed before the writer opens the same file, which a shared-read handle refuses.
+            fileStreamReader.Close();
 
             memoryStream.Seek(0, SeekOrigin.Begin);
             CryptoStream cryptoStreamReader = GetDecryptorStream(memoryStream);
