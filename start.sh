@@ -5,8 +5,8 @@
 set -e
 cd "$(dirname "$0")"
 EDITION=${1:-Standard}
-if ! command -v mono >/dev/null || ! command -v xdg-open >/dev/null; then
-    apt-get update && apt-get install -y mono-devel xvfb xauth x11-apps imagemagick xdotool xdg-utils
+if ! command -v mono >/dev/null || ! command -v xdg-open >/dev/null || ! command -v wget >/dev/null; then
+    apt-get update && apt-get install -y mono-devel xvfb xauth x11-apps imagemagick xdotool xdg-utils wget
 fi
 dotnet build Evvador.sln -v q -nologo >/dev/null
 PORT=${EVVADOR_WEB_PORT:-8089}
@@ -21,5 +21,8 @@ PHONE=${EVVADOR_PHONE:-$HOME/.config/Phone}
 mkdir -p "$PHONE"
 [ -f "$PHONE/cell.txt" ] || printf 'country=310\nnetwork=410\narea=7033\ncell=10101\n' >"$PHONE/cell.txt"
 export http_proxy=http://127.0.0.1:$PORT
+# The browser that xdg-open starts for an OAuth authorize page stands in for the user who approves:
+# it signs in to the web stand-in as alice (the program's own account) and fetches the page.
+export BROWSER="wget -q -O /dev/null --user=alice --password=wonderland"
 export MONO_IOMAP=all
 mono 012_EvvadorWindowsMobile6/src/$EDITION/bin/Debug/Evvador.$EDITION.exe

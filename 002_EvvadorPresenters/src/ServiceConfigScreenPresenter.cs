@@ -79,7 +79,15 @@ namespace Evvador.Presenters
             if(!m_requestToken.IsNull)
             {
                 string uri = string.Format("{0}?oauth_token={1}", info.AuthorizeUrl, m_requestToken.Token);
-                Process.Start(uri, null);
+                // Mono 6 on Linux no longer hands a URL to xdg-open itself (mono/mono#19836).
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    Process.Start("xdg-open", uri);
+                }
+                else
+                {
+                    Process.Start(uri, null);
+                }
 
                 TimerCallback cb = new TimerCallback(ProcessOAuthTimer);
                 m_timer = new Timer(cb, null, TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(4000));

@@ -1,6 +1,6 @@
-// The web stand-in for the tracker's own location service (and a future OAuth provider): its
-// users (Data/users.txt), friendships (Data/friends.txt) and each user's last posted position,
-// kept in memory.
+// The web stand-in for the tracker's own location service and its OAuth provider: its users
+// (Data/users.txt), friendships (Data/friends.txt), each user's last posted position and the
+// access tokens the OAuth provider has issued, kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -22,6 +22,7 @@ namespace Evvador.Web
         private Dictionary<string, List<string>> m_friends = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, Position> m_positions = new Dictionary<string, Position>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, string> m_accessTokens = new Dictionary<string, string>();
+        private Predicate<WebExchange> m_signatureCheck;
         private object m_lock = new object();
 
         /// <summary>
@@ -61,7 +62,8 @@ namespace Evvador.Web
         /// The user a request speaks for, or null. Accepted: query/form username and password (the
         /// password plain or as the lowercase SHA1 hex of the ASCII password, as
         /// Evvador.Security.Cryptography.SHA1Hash makes it), a Basic Authorization header, or an
-        /// oauth_token registered by an OAuth provider host.
+        /// oauth_token registered by an OAuth provider host on a request that its SignatureCheck
+        /// finds signed with that token.
         /// </summary>
         public string Authenticate(WebExchange exchange)
         {
@@ -91,12 +93,14 @@ namespace Evvador.Web
             string token = exchange.Param("oauth_token");
             if (token != null)
             {
+                string owner;
                 lock (m_lock)
                 {
-                    string owner;
-                    if (m_accessTokens.TryGetValue(token, out owner))
-                        return owner;
+                    if (!m_accessTokens.TryGetValue(token, out owner))
+                        return null;
                 }
+                if (m_signatureCheck != null && m_signatureCheck(exchange))
+                    return owner;
             }
             return null;
         }
@@ -127,6 +131,12 @@ namespace Evvador.Web
         {
             lock (m_lock)
                 m_accessTokens[token] = username;
+        }
+
+        /// <summary>For an OAuth provider host: true when a request is signed with its access token.</summary>
+        public Predicate<WebExchange> SignatureCheck
+        {
+            set { m_signatureCheck = value; }
         }
 
         public string DisplayName(string username)

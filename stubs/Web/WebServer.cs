@@ -56,17 +56,15 @@ namespace Evvador.Web
             get { return m_dataDirectory; }
         }
 
-        /// <summary>Users, friendships and last posted positions (shared by the location service and, later, OAuth).</summary>
+        /// <summary>Users, friendships, last posted positions and access tokens (shared by the location service and OAuth).</summary>
         public Accounts Accounts
         {
             get { return m_accounts; }
         }
 
         /// <summary>
-        /// The one list of hosts served. An OAuth provider host goes here too: write a class
-        /// (e.g. OAuthProviderHost : WebHost, in its own file) that issues request tokens, shows the
-        /// authorize page and hands out access tokens, and call accounts.RegisterAccessToken(token,
-        /// username) once a token is authorized, so the location service accepts oauth_token.
+        /// The one list of hosts served. The OAuth provider registers the access tokens it issues
+        /// with accounts, so the location service accepts requests signed with them.
         /// </summary>
         private static IList<WebHost> CreateHosts(string dataDirectory, Accounts accounts)
         {
@@ -78,7 +76,7 @@ namespace Evvador.Web
             hosts.Add(new GoogleHost(dataDirectory));
             hosts.Add(new TrackerApiHost(dataDirectory, accounts));
             hosts.Add(new ConfigHost(dataDirectory));
-            // hosts.Add(new OAuthProviderHost(dataDirectory, accounts));   // not written yet
+            hosts.Add(new OAuthProviderHost(dataDirectory, accounts));
             return hosts;
         }
 
