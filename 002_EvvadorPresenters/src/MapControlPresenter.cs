@@ -216,7 +216,7 @@ namespace Evvador.Presenters
                 int[] offset = GetOffsetOfCoordinateFromOrigin( coordinate );
 
                 //we're still within range, don't bother fetching new map but do call Ensure overlays
-                if( Math.Abs( offset[0] ) < ScrollSize && Math.Abs( offset[1] ) < ScrollSize )
+                if( Math.Abs( offset[0] ) < ScrollSize && Math.Abs( offset[1] ) < ScrollSize && zoom == m_mapZoom )
                 {
                     EnsureOverlays();
                     return;
