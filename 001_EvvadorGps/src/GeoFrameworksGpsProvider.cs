@@ -63,6 +63,7 @@ namespace Evvador.Gps
             m_nmea.FixObtained += new EventHandler(m_nmea_FixObtained);
             m_nmea.FixLost += new EventHandler(m_nmea_FixLost);
             m_nmea.BearingChanged += new AzimuthEventHandler(m_nmea_BearingChanged);
+            m_nmea.SpeedChanged += new SpeedEventHandler(m_nmea_SpeedChanged);
             Devices.DeviceDetected += new GeoFramework.IO.DeviceEventHandler(Devices_DeviceDetected);
             Devices.DeviceDetectionCompleted += new EventHandler(Devices_DeviceDetectionCompleted);
         }
@@ -168,6 +169,8 @@ namespace Evvador.Gps
                 // leaves IsStarted and DeviceSettings unchanged.
                 m_gpsSettings = settings;
                 m_state = GpsDeviceState.Connected;
+                if (DeviceStateChanged != null)
+                    DeviceStateChanged(this, new StateEventArgs(m_state, null));
             }
             catch (IOException ioe)
             {
@@ -193,6 +196,8 @@ namespace Evvador.Gps
             if (m_nmea.BaseStream != null)
                 m_nmea.BaseStream.Close();
             m_nmea.Stop();
+            if (DeviceStateChanged != null)
+                DeviceStateChanged(this, new StateEventArgs(m_state, null));
         }
         public void Detect()
         {

@@ -255,7 +255,7 @@ namespace Evvador.Gps
             private set
             {
                 m_bearing = value;
-                OnLocationChanged(new LocationChangedEventArgs(value));
+                OnLocationChanged(new LocationChangedEventArgs(LocationChangedItem.Bearing, value));
             }
         }
         public string DeviceName

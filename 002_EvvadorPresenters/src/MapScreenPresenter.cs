@@ -49,6 +49,9 @@ namespace Evvador.Presenters
             }
 
             m_screen.MapInMapVisible = false;
+            // The config was loaded before this presenter observed it, so the GPS switch is set
+            // from it here.
+            m_screen.GpsSettings = m_configPublisher.Config.GpsSettings;
 
             AttachPublishers();
         }
@@ -170,7 +173,7 @@ namespace Evvador.Presenters
 
                 if (e.FixState == GpsFixState.Lost)
                 {
-                    // A fix error clears the position so the map stops showing the last one.
+                    // A lost fix clears the position so the map stops showing the last one.
                     m_screen.SetLocation(Location.Empty);
                 }
             }

@@ -32,6 +32,18 @@ namespace Evvador.Interfaces
             m_changeTarget = LocationChangedItem.Speed;
         }
 
+        /// <summary>
+        /// Bearing is a double like Speed, so this constructor is told which of the two it carries.
+        /// </summary>
+        public LocationChangedEventArgs(LocationChangedItem target, double value)
+        {
+            if (target == LocationChangedItem.Bearing)
+                m_bearing = value;
+            else
+                m_speed = value;
+            m_changeTarget = target;
+        }
+
         public LocationChangedEventArgs(string deviceName)
         {
             m_deviceName = deviceName;
