@@ -54,7 +54,7 @@ namespace Evvador.Tests
             shell.Quit();
 
             // The SMS listener stopped with the shell: a message dropped now stays in the inbox.
-            string message = Path.Combine(Path.Combine(Phone.PhoneFiles.Directory, "inbox"), "1.txt");
+            string message = Path.Combine(Path.Combine(global::Phone.PhoneFiles.Directory, "inbox"), "1.txt");
             File.WriteAllText(message, "+15550100\nwhere are you");
             Thread.Sleep(1500);
             Assert.True(File.Exists(message));
