@@ -27,9 +27,17 @@ namespace Evvador.Presenters
 		public void Save()
 		{
 			m_commandInfo.ScheduleInterval = m_screen.ScheduleInterval;
-			// An invalid URI text throws here after ScheduleInterval is already written, and the
-			// screen stays open.
-			m_commandInfo.Uri = new Uri( m_screen.Uri );
+			// An invalid URI text is shown to the user after ScheduleInterval is already written,
+			// and the screen stays open.
+			try
+			{
+				m_commandInfo.Uri = new Uri( m_screen.Uri );
+			}
+			catch( UriFormatException ex )
+			{
+				CatchException( ex );
+				return;
+			}
 			m_screen.Close();
 		}
 

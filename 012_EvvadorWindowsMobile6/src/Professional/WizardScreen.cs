@@ -203,7 +203,7 @@ namespace Evvador.WindowsMobile6.Professional
             // 
             btnConfigureGps.Location = new Point(36, 69);
             btnConfigureGps.Name = "btnConfigureGps";
-            btnConfigureGps.Size = new Size(85, 20);
+            btnConfigureGps.Size = new Size(85, 22);
             btnConfigureGps.TabIndex = 2;
             btnConfigureGps.Text = "Configure...";
             btnConfigureGps.Click += new EventHandler(btnConfigureGps_Click);
@@ -279,6 +279,7 @@ namespace Evvador.WindowsMobile6.Professional
             // lstServices
             // 
             lstServices.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            lstServices.CheckBoxes = true;
             lstServices.Columns.Add(columnHeader1);
             lstServices.FullRowSelect = true;
             lstServices.HeaderStyle = ColumnHeaderStyle.Nonclickable;
@@ -301,7 +302,7 @@ namespace Evvador.WindowsMobile6.Professional
             btnConfigureService.Enabled = false;
             btnConfigureService.Location = new Point(137, 187);
             btnConfigureService.Name = "btnConfigureService";
-            btnConfigureService.Size = new Size(88, 20);
+            btnConfigureService.Size = new Size(88, 22);
             btnConfigureService.TabIndex = 1;
             btnConfigureService.Text = "Configure...";
             btnConfigureService.Click += new EventHandler(btnConfigureService_Click);

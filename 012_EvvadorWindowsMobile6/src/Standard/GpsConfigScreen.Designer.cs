@@ -97,7 +97,7 @@ namespace Evvador.WindowsMobile6.Standard
             this.lblErrors.ForeColor = System.Drawing.Color.Red;
             this.lblErrors.Location = new System.Drawing.Point(19, 82);
             this.lblErrors.Name = "lblErrors";
-            this.lblErrors.Size = new System.Drawing.Size(137, 37);
+            this.lblErrors.Size = new System.Drawing.Size(137, 74);
             // 
             // GpsConfigScreen
             // 

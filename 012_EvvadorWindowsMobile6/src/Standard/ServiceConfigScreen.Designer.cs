@@ -66,7 +66,6 @@ namespace Evvador.WindowsMobile6.Standard
             this.btnMenu.MenuItems.Add(this.btnActions);
             this.btnMenu.MenuItems.Add(this.btnCancel);
             this.btnMenu.Text = "Menu";
-            this.btnMenu.Click += new System.EventHandler(this.btnCancel_Click);
             // 
             // btnActions
             // 
@@ -159,6 +158,7 @@ namespace Evvador.WindowsMobile6.Standard
             // lstActions
             // 
             this.lstActions.Activation = System.Windows.Forms.ItemActivation.TwoClick;
+            this.lstActions.CheckBoxes = true;
             this.lstActions.Columns.Add(this.columnHeader1);
             this.lstActions.Columns.Add(this.columnHeader2);
             this.lstActions.FullRowSelect = true;

@@ -14,8 +14,8 @@ namespace Evvador.WindowsMobile6.Standard
     public partial class ServiceConfigScreen : BaseForm<IServiceConfigScreenObserver>, IServiceConfigScreen
     {
         /// <summary>
-        /// Holds the object given by the presenter; the getter writes the typed username and
-        /// password back into it.
+        /// Holds the object given by the presenter; the getter leaves it untouched, so Cancel
+        /// discards the typed username and password.
         /// </summary>
         IAuthenticationInfo m_authenticationInfo;
 
@@ -47,13 +47,14 @@ namespace Evvador.WindowsMobile6.Standard
         {
             get
             {
-                // Copies the text box values into the held object before returning it, so the
-                // caller sees the edits. OAuth info is returned unchanged.
+                // Returns the text box values in a new object; the presenter's Save copies them
+                // into the service's own. OAuth info is returned unchanged.
                 if (m_authenticationInfo is StandardAuthenticationInfo)
                 {
-                    StandardAuthenticationInfo AuthInfo = m_authenticationInfo as StandardAuthenticationInfo;
+                    StandardAuthenticationInfo AuthInfo = new StandardAuthenticationInfo();
                     AuthInfo.Username = txtUsername.Text;
                     AuthInfo.Password = txtPassword.Text;
+                    return AuthInfo;
                 }
 
                 return m_authenticationInfo;
