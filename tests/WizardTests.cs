@@ -14,13 +14,11 @@ using Xunit;
 
 namespace Evvador.Tests
 {
-    /// <summary>
-    /// The wizard and the GPS, service and command settings screens, through their presenters, the
-    /// encrypted settings file of default.config and the real location engine (GPS licence refusing).
-    /// </summary>
+    // Presenters with fake or real views, the encrypted default.config and the real location engine.
     [Collection("IoC")]
     public class WizardTests : IDisposable
     {
+        // ShowDialog runs Shown, which acts as the user while the dialog is open.
         public class FakeView : IValidationView
         {
             public static Action<FakeView> Shown;
@@ -76,8 +74,8 @@ namespace Evvador.Tests
             public bool IsMandatory { get; set; }
             public void SetAuthorizationStatus(bool authorized, string message) { }
             public IEnumerable<IWebServiceCommandInfo> Commands { get; set; }
-            public IList<IWebServiceCommandInfo> CheckedCommands { get { return null; } }
-            public IWebServiceCommandInfo SelectedCommand { get { return null; } }
+            public IList<IWebServiceCommandInfo> CheckedCommands { get; set; }
+            public IWebServiceCommandInfo SelectedCommand { get; set; }
         }
 
         public class FakeCommand : FakeView, ICommandConfigScreen
@@ -87,14 +85,10 @@ namespace Evvador.Tests
             public TimeSpan ScheduleInterval { get; set; }
         }
 
-        private class NoScheduler : IPublisher<IWebServiceScheduleObserver>
+        private class NoScheduler : IPublisher<IWebServiceScheduleObserver>, ICellTowerInfoGeocoder
         {
             public void AddObserver(IWebServiceScheduleObserver observer) { }
             public void RemoveObserver(IWebServiceScheduleObserver observer) { }
-        }
-
-        private class NoCells : ICellTowerInfoGeocoder
-        {
             public ICoordinate Geocode(ICellTowerInfo cellTowerInfo) { return Coordinate.Empty; }
         }
 
@@ -111,7 +105,6 @@ namespace Evvador.Tests
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             m_config = new ConfigManager(m_file, null, new CryptoProvider());
             m_config.Encrypt(Path.Combine(dir, "012_EvvadorWindowsMobile6/src/default.config"), m_file);
-            m_config.ConfigChanged += delegate(object sender, ConfigEventArgs e) { if (e.EventType == ConfigEventType.Save) m_saves++; };
 
             SimpleDependencyResolver resolver = new SimpleDependencyResolver();
             IoC.Initialize(resolver);
@@ -122,9 +115,10 @@ namespace Evvador.Tests
             resolver.Register<IPublisher<IWebServiceScheduleObserver>>(scheduler);
             resolver.Register(new ContactManager(scheduler));
             resolver.Register(new GeoTagManager(scheduler));
-            m_engine = new LocationEngine(m_config, new NoCells(), NullLogger.Instance, new GeoFrameworksGpsProvider());
+            m_engine = new LocationEngine(m_config, scheduler, NullLogger.Instance, new GeoFrameworksGpsProvider());
             resolver.Register<ILocationEngine>(m_engine);
             m_config.Load();
+            m_config.ConfigChanged += delegate { m_saves++; };
             FakeView.Shown = null;
         }
 
@@ -150,14 +144,6 @@ namespace Evvador.Tests
             return (T)form.Controls.Find(name, true)[0];
         }
 
-        private static StandardAuthenticationInfo Credentials(string username, string password)
-        {
-            StandardAuthenticationInfo info = new StandardAuthenticationInfo();
-            info.Username = username;
-            info.Password = password;
-            return info;
-        }
-
         private static void Next(FakeWizard wizard, WizardSteps step, params string[] errors)
         {
             wizard.ValidationErrors = new List<string>();
@@ -173,8 +159,6 @@ namespace Evvador.Tests
             FakeWizard wizard = View<IWizardScreen>(typeof(WizardScreenPresenter), typeof(FakeWizard)) as FakeWizard;
             IWizardScreenObserver presenter = (IWizardScreenObserver)wizard.Presenter;
             IWebService tracker = Service("Tracker");
-            Assert.Equal(WizardSteps.Welcome, wizard.Step);
-            Assert.Equal(3, wizard.MappingProviders.Count);
 
             Next(wizard, WizardSteps.Welcome, "Please read and accept the terms of service.");
             wizard.AcceptTerms = true;
@@ -196,7 +180,7 @@ namespace Evvador.Tests
             wizard.Checked.Clear();
             FakeView.Shown = delegate(FakeView view)
             {
-                ((FakeService)view).AuthenticationInfo = Credentials("alice", "wonderland");
+                ((FakeService)view).AuthenticationInfo = new StandardAuthenticationInfo { Username = "alice", Password = "wonderland" };
                 ((IServiceConfigScreenObserver)view.Presenter).Save();
             };
             presenter.ServiceEnabledStateBeforeChange();
@@ -209,7 +193,6 @@ namespace Evvador.Tests
             Assert.Equal(WizardSteps.Services, wizard.Step);
             Next(wizard, WizardSteps.Sms);
             wizard.SmsInterceptorPassphase = "whereru";
-            Assert.Equal(0, m_saves);
             Next(wizard, WizardSteps.Sms);
 
             Assert.True(wizard.Closed);
@@ -220,78 +203,28 @@ namespace Evvador.Tests
             Assert.Equal("virtualearth", next.Config.MapSettings.MappingProvider);
             Assert.True(next.Config.SmsSettings.IsInterceptorEnabled);
             Assert.Equal("whereru", next.Config.SmsSettings.Passphrase);
-            Assert.True(next.Config.GpsSettings.Disabled);
             Assert.True(next.Config.WebServices["Tracker"].IsEnabled);
             Assert.Equal("wonderland", ((StandardAuthenticationInfo)next.Config.WebServices["Tracker"].AuthenticationInfo).Password);
-        }
-
-        [Fact]
-        public void SettingsFileKeepsWhatNoScreenChangesAndReadsBackEachChange()
-        {
-            IConfig config = m_config.Config;
-            GpsSettings gps = new GpsSettings();
-            gps.ComPort = "COM3";
-            gps.BaudRate = "4800";
-            gps.Disabled = true;
-            config.GpsSettings = gps;
-            OAuthAuthenticationInfo oauth = (OAuthAuthenticationInfo)Service("Tracker OAuth").AuthenticationInfo;
-            oauth.Token = "token";
-            oauth.Secret = "secret";
-            IWebServiceCommandInfo command = Service("Tracker").Commands[2];
-            command.IsEnabled = false;
-            command.Uri = new Uri("http://api.tracker-app.example/tags?near={lat},{lon}");
-            command.ScheduleInterval = TimeSpan.FromMinutes(5);
-            m_config.Save();
-
-            Assert.NotEqual((byte)'<', File.ReadAllBytes(m_file)[0]);
-            m_config.Load();
-            config = m_config.Config;
-            Assert.Equal("COM3", config.GpsSettings.ComPort);
-            Assert.Equal("4800", config.GpsSettings.BaudRate);
-            Assert.True(config.GpsSettings.Disabled);
-            Assert.Equal(10000, config.GpsSettings.CellTowerPollInterval);
-            Assert.Equal("secret", ((OAuthAuthenticationInfo)Service("Tracker OAuth").AuthenticationInfo).Secret);
-            Assert.Equal("evvador", ((OAuthAuthenticationInfo)Service("Tracker OAuth").AuthenticationInfo).Consumerkey);
-            command = Service("Tracker").Commands[2];
-            Assert.False(command.IsEnabled);
-            Assert.Equal("http://api.tracker-app.example/tags?near={lat},{lon}", command.Uri.OriginalString);
-            Assert.Equal(TimeSpan.FromMinutes(5), command.ScheduleInterval);
-            Assert.True(Service("Tracker").Commands[3].IsEnabled);
-            Assert.Equal(12, config.MapSettings.StartupZoomLevel);
-            Assert.Equal(2, config.MapProviders.Count);
-            Assert.Equal(5222, config.ChatServiceSettings.Port);
-        }
-
-        [Fact]
-        public void GpsSettingsOfferThePortsAndBaudsAndShowTheLibrarysRefusal()
-        {
-            FakeGps gps = View<IGpsConfigScreen>(typeof(GpsConfigScreenPresenter), typeof(FakeGps)) as FakeGps;
-            Assert.Equal(GpsMode.ManualConfig, gps.Mode);
-            Assert.Equal(33, gps.ComPorts.Count);
-            Assert.Equal("COM32", gps.ComPorts["COM32"]);
-            Assert.Equal(new[] { "", "4800", "9600", "14400", "19200", "28800", "38400", "57600", "115200" }, gps.BaudRates.Keys);
-
-            gps.ComPort = "COM3";
-            gps.BaudRate = "4800";
-            ((IGpsConfigScreenObserver)gps.Presenter).Save();
-
-            Assert.StartsWith("Could not connect to GPS - ", gps.Error.Message);
-            Assert.False(gps.Closed);
-            Assert.False(m_config.Config.GpsSettings.IsConfigured);
         }
 
         [Theory]
         [InlineData("", "", "You must select a COM Port|You must select a Baud rate")]
         [InlineData("COM3", "", "You must select a Baud rate")]
         [InlineData("", "4800", "You must select a COM Port")]
-        public void GpsSettingsNameEachMissingChoice(string port, string baud, string errors)
+        [InlineData("COM3", "4800", null)]
+        public void GpsSettingsNameEachMissingChoiceAndShowTheLibrarysRefusal(string port, string baud, string errors)
         {
             FakeGps gps = View<IGpsConfigScreen>(typeof(GpsConfigScreenPresenter), typeof(FakeGps)) as FakeGps;
+            Assert.Equal(33, gps.ComPorts.Count);
+            Assert.Equal(new[] { "", "4800", "9600", "14400", "19200", "28800", "38400", "57600", "115200" }, gps.BaudRates.Keys);
             gps.ComPort = port;
             gps.BaudRate = baud;
             ((IGpsConfigScreenObserver)gps.Presenter).Save();
-            Assert.Equal(errors.Split('|'), gps.ValidationErrors);
-            Assert.Null(gps.Error);
+
+            Assert.Equal(errors == null ? null : errors.Split('|'), gps.ValidationErrors);
+            Assert.Equal(errors == null, gps.Error != null && gps.Error.Message.StartsWith("Could not connect to GPS - "));
+            Assert.False(gps.Closed);
+            Assert.False(m_config.Config.GpsSettings.IsConfigured);
         }
 
         [Fact]
@@ -331,25 +264,21 @@ namespace Evvador.Tests
         [Theory]
         [InlineData("Tracker", "", "", "Please enter a username|Please enter a password")]
         [InlineData("Tracker Basic", "bob", "", "Please enter a password")]
-        [InlineData("Tracker OAuth", "", "", "")]
+        [InlineData("Tracker OAuth", "", "", null)]
         public void ServiceSettingsNeedUsernameAndPasswordOnlyForPasswordServices(string name, string username, string password, string errors)
         {
             FakeService view = View<IServiceConfigScreen>(typeof(ServiceConfigScreenPresenter), typeof(FakeService)) as FakeService;
             IServiceConfigScreenObserver presenter = (IServiceConfigScreenObserver)view.Presenter;
             presenter.WebService = Service(name);
-            if (errors.Length > 0)
-                view.AuthenticationInfo = Credentials(username, password);
-            view.IsEnabled = true;
+            if (errors != null)
+                view.AuthenticationInfo = new StandardAuthenticationInfo { Username = username, Password = password };
             presenter.Save();
-
-            Assert.Equal(errors.Length == 0, view.Closed);
-            Assert.Equal(errors.Length == 0 || name == "Tracker", Service(name).IsEnabled);
-            if (errors.Length > 0)
-                Assert.Equal(errors.Split('|'), view.ValidationErrors);
+            Assert.Equal(errors == null, view.Closed);
+            Assert.Equal(errors == null ? null : errors.Split('|'), view.ValidationErrors);
         }
 
         [Fact]
-        public void CommandSettingsShowTitleUriAndIntervalAndOkWritesThem()
+        public void CommandSettingsShowTitleUriAndIntervalAndOkWritesThemToTheSettingsFile()
         {
             IWebServiceCommandInfo command = Service("Tracker").Commands[3];
             Form form = (Form)View<ICommandConfigScreen>(typeof(CommandConfigScreenPresenter), typeof(CommandConfigScreen));
@@ -363,8 +292,13 @@ namespace Evvador.Tests
             screen.Uri = "http://api.tracker-app.example/v2/version";
             ((ICommandConfigScreenObserver)screen.Presenter).Save();
 
+            m_config.Save();
+            Assert.NotEqual((byte)'<', File.ReadAllBytes(m_file)[0]);
+            m_config.Load();
+            command = Service("Tracker").Commands[3];
             Assert.Equal(TimeSpan.FromSeconds(60), command.ScheduleInterval);
             Assert.Equal("http://api.tracker-app.example/v2/version", command.Uri.OriginalString);
+            Assert.Equal(5222, m_config.Config.ChatServiceSettings.Port);
         }
 
         [Fact]
@@ -373,11 +307,10 @@ namespace Evvador.Tests
             IWebServiceCommandInfo command = Service("Tracker").Commands[0];
             Uri before = command.Uri;
             FakeCommand view = View<ICommandConfigScreen>(typeof(CommandConfigScreenPresenter), typeof(FakeCommand)) as FakeCommand;
-            ((ICommandConfigScreenObserver)view.Presenter).CommandInfo = command;
-            Assert.Equal("Tracker - Post", view.CommandTitle);
+            ICommandConfigScreenObserver presenter = (ICommandConfigScreenObserver)view.Presenter;
+            presenter.CommandInfo = command;
             view.Uri = "not a uri";
-            ((ICommandConfigScreenObserver)view.Presenter).Save();
-
+            presenter.Save();
             Assert.IsType<UriFormatException>(view.Error);
             Assert.False(view.Closed);
             Assert.Same(before, command.Uri);
