@@ -19,14 +19,12 @@ namespace Evvador
         }
 
         /// <summary>
-        /// Copies what is left of input into a new MemoryStream, positioned at its start. Input is
-        /// closed, so the file it reads can be written again at once.
+        /// Copies what is left of input into a new MemoryStream, positioned at its start.
         /// </summary>
         public static MemoryStream CopyToMemoryStream(Stream input)
         {
             MemoryStream memoryStream = new MemoryStream();
             ReadWriteStream(input, memoryStream);
-            input.Close();
             memoryStream.Position = 0;
             return memoryStream;
         }
