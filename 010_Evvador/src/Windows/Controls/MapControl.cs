@@ -588,6 +588,22 @@ namespace Evvador.Windows.Controls
         }
 
 
+        /// <summary>
+        /// The arrow keys pan the map, so they reach KeyDown instead of moving the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
+        }
+
         private void Control_KeyDown(object sender, KeyEventArgs e)
         {
             // Each arrow key shifts by a quarter of the control width. The angle is in degrees
