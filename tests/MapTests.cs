@@ -224,10 +224,11 @@ namespace Evvador.Tests
             Assert.Equal(4, started.Count);
             Assert.Equal(8, ready.Count);
 
+            long first = cache[started[0]].Buffer.Length;
             cache.Add(started[0], new Tile(new byte[1]));
-            Assert.Equal(bytes - ready[0].Buffer.Length + 1, cache.BytesUsed);
+            Assert.Equal(bytes - first + 1, cache.BytesUsed);
             cache.Remove(started[0]);
-            Assert.Equal(bytes - ready[0].Buffer.Length, cache.BytesUsed);
+            Assert.Equal(bytes - first, cache.BytesUsed);
         }
 
         class TestMap : MapControl
