@@ -16,6 +16,8 @@ namespace Evvador.Presenters
 	public class MapControlPresenter : PresenterBase<IMapControl>, IMapControlObserver, 
 										IConfigObserver, ILocationObserver, IContactObserver
 	{
+		public event MapChangedEventHandler MapChanged;
+
 		#region Private fields
 		/// <summary>
 		/// Static, so all map presenters share the tiles fetched by any one of them.
@@ -248,6 +250,9 @@ namespace Evvador.Presenters
             // Reached when the centre moved past the threshold or stayed the same, for example on
             // a refresh at the same point.
             m_mapHandler.Fetch( coordinate, zoom );
+
+            if( MapChanged != null )
+                MapChanged( this, new MapChangedEventArgs( new MapInfo( coordinate, MapType.Map, zoom ) ) );
         }
         #region Public methods
         public void EnsureOverlays()

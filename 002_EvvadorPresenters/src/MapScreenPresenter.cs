@@ -28,6 +28,8 @@ namespace Evvador.Presenters
             m_locationEngine.AddObserver(this);
             m_webServicePublisher.AddObserver(this);
             m_configPublisher.AddObserver(this);
+            // The main map hands each new view to the scheduler for its map-aware commands.
+            m_screen.MapPresenter.MapChanged += new MapChangedEventHandler(IoC.Resolve<IMapObserver>().MapChanged);
         }
 
         private void DetachPublishers()
@@ -35,6 +37,7 @@ namespace Evvador.Presenters
             m_locationEngine.RemoveObserver(this);
             m_webServicePublisher.RemoveObserver(this);
             m_configPublisher.RemoveObserver(this);
+            m_screen.MapPresenter.MapChanged -= new MapChangedEventHandler(IoC.Resolve<IMapObserver>().MapChanged);
         }
 
         public override void Initialize()

@@ -63,6 +63,7 @@ namespace Evvador
 			
             m_webServiceScheduler = new WebServiceScheduler();
             m_resolver.Register<IPublisher<IWebServiceScheduleObserver>>(m_webServiceScheduler);
+            m_resolver.Register<IMapObserver>(m_webServiceScheduler);
             
             m_contactManager = new ContactManager();
             m_resolver.Register<ContactManager>(m_contactManager);

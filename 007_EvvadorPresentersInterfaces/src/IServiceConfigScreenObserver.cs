@@ -88,6 +88,8 @@ namespace Evvador.Presenters.Interfaces
 
 	public interface IMapControlObserver : IPresenter
 	{
+		event MapChangedEventHandler MapChanged;
+
 		void Resize();
 		/// <summary>
 		/// Movement is given as a bearing plus a distance in pixels, not as x and y offsets.

@@ -103,6 +103,8 @@ namespace Evvador
             // The encrypted file is copied to memory first because the writer below truncates the
             // same file. The copy is both the read source and the rollback image.
             MemoryStream memoryStream = StreamUtility.CopyToMemoryStream(fileStreamReader);
+            // Closed before the writer opens the same file, which a reader still open would refuse.
+            fileStreamReader.Close();
 
             // Read the copy from its first byte.
             memoryStream.Seek(0, SeekOrigin.Begin);
@@ -129,7 +131,6 @@ namespace Evvador
             finally
             {
                 cryptoStreamReader.Close();
-                fileStreamReader.Close();
                 memoryStream.Close();
             }
         }
@@ -149,6 +150,7 @@ namespace Evvador
             memoryStream.Seek(0, SeekOrigin.Begin);
             FileStream configFileStream = new FileStream(m_configPath, FileMode.Open, FileAccess.Write, FileShare.Write);
             StreamUtility.ReadWriteStream(memoryStream, configFileStream);
+            configFileStream.Close();
         }
 
         private XmlTextWriter GetConfigXmlTextWriter()

@@ -27,12 +27,6 @@ namespace Evvador
 
         public void Update(XmlTextReader reader, XmlTextWriter writer)
         {
-            IList<ConfigUpdateFile> updateFiles;
-            using (XmlTextReader indexReader = this.GetConfigIndexReader())
-            {
-                updateFiles = this.GetFileList(indexReader);
-            }
-            
             // Whitespace nodes are dropped so the Indented output written at the end is laid out
             // fresh.
             reader.WhitespaceHandling = WhitespaceHandling.None;
@@ -47,6 +41,14 @@ namespace Evvador
             if (rootVerAttr != null)
             {
                 m_configVersion = Int32.Parse(rootVerAttr.Value);
+            }
+
+            // The index is read once the settings' version is known, so only newer patches are
+            // listed.
+            IList<ConfigUpdateFile> updateFiles;
+            using (XmlTextReader indexReader = this.GetConfigIndexReader())
+            {
+                updateFiles = this.GetFileList(indexReader);
             }
 
             // Files are applied in the order the index lists them, not sorted by their num.

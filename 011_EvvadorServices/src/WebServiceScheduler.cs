@@ -19,6 +19,7 @@ namespace Evvador.Services
         IPublisher<IWebServiceScheduleObserver>,
         IConfigObserver,
         ILocationObserver,
+        IMapObserver,
         IDisposable
     {
         public event WebServiceEventHandler WebServiceInvoked;
@@ -90,16 +91,21 @@ namespace Evvador.Services
         private void InvokeServices(WebServiceCommandFinder finder)
         {
             WebServiceCommandArgs a;
-            foreach (WebServiceInvoker itm in m_invokers.Values)
+            // The timer and MapChanged (called from the map's thread) both run passes; one at a
+            // time, so an invoker's history is never read while another pass adds to it.
+            lock (m_invokers.SyncRoot)
             {
-                // New args for each invoker, because commands keep their Args as history for later
-                // distance checks.
-                a = new WebServiceCommandArgs();
-                a.Location = m_location;
-                a.MapInfo = m_mapInfo;
-                // Passes the delegates as they are now. Observers added later are not attached to
-                // commands already queued.
-                itm.Invoke(a, WebServiceInvoked, WebServiceException, finder);
+                foreach (WebServiceInvoker itm in m_invokers.Values)
+                {
+                    // New args for each invoker, because commands keep their Args as history for
+                    // later distance checks.
+                    a = new WebServiceCommandArgs();
+                    a.Location = m_location;
+                    a.MapInfo = m_mapInfo;
+                    // Passes the delegates as they are now. Observers added later are not attached
+                    // to commands already queued.
+                    itm.Invoke(a, WebServiceInvoked, WebServiceException, finder);
+                }
             }
         }
 

@@ -8,10 +8,11 @@
 //       999 and an empty time)
 //   /tags?lat=&lon=[&radius=km, default 10]  (or &north=&south=&east=&west= for a box)
 //       -> |"success"| and per tag, nearest first  "id", "tag", "lon", "lat",
-//       "expiry unix seconds", "title", "text"  (no deserializer in the program reads this yet;
-//       strip the quotes of every field)
-//   /version      -> "1.1.0.0", "http://api.tracker-app.example/download/Evvador.cab"
-//       (MeldaZaVersionInfoDeserializer; the newest line of Data/versions.txt)
+//       "expiry unix seconds", "title", "text"  (MeldaZaTagListDeserializer)
+//   /version      -> "1.1.0.0", "http://localhost:PORT/api.tracker-app.example/download/Evvador.cab"
+//       (MeldaZaVersionInfoDeserializer; the newest line of Data/versions.txt; the download URL
+//       names this stand-in directly on the port the request came in on, because the program
+//       downloads through StandardHttpHandler.GetResponseStream, which bypasses any proxy)
 //   /download/{file}  -> the bytes of Data/download/{file}
 // /location/post and /friends need credentials (see Accounts.Authenticate) or answer 401;
 // /tags, /version and /download need none.
@@ -184,7 +185,7 @@ namespace Evvador.Web
             }
             StringBuilder sb = new StringBuilder();
             if (newest != null)
-                Line(sb, newest.ToString(), "http://" + exchange.Host + "/download/" + file);
+                Line(sb, newest.ToString(), "http://localhost:" + exchange.LocalPort + "/" + exchange.Host + "/download/" + file);
             exchange.SendText(200, sb.ToString().TrimEnd());
         }
 

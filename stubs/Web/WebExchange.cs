@@ -130,6 +130,12 @@ namespace Evvador.Web
             get { return "http://" + m_host + m_path + (m_query.Length > 0 ? "?" + m_query : string.Empty); }
         }
 
+        /// <summary>The port this stand-in received the request on.</summary>
+        public int LocalPort
+        {
+            get { return m_context.Request.LocalEndPoint.Port; }
+        }
+
         public byte[] Body
         {
             get { return m_body; }
@@ -168,6 +174,9 @@ namespace Evvador.Web
             response.ContentType = contentType;
             response.ContentLength64 = data.Length;
             response.KeepAlive = false;
+            // Mono's client reads a proxied answer's Proxy-Connection header, not Connection, to
+            // learn that the connection closes.
+            response.AddHeader("Proxy-Connection", "close");
             try
             {
                 if (Method != "HEAD")

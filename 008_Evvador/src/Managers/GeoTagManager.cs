@@ -30,11 +30,9 @@ namespace Evvador.Managers
 
         public void WebServiceInvoked(object sender, WebServiceEventArgs e)
         {
+            // A tag served again replaces the one kept under its ID.
             foreach (IGeoTag tag in e.Tags)
-            {
-                if (!m_tags.ContainsKey(tag.ID))
-                    m_tags.Add(tag.ID, tag);
-            }
+                m_tags[tag.ID] = tag;
         }
 
         public void WebServiceException(object sender, WebServiceEventArgs e)
@@ -46,7 +44,11 @@ namespace Evvador.Managers
         /// </summary>
         public IEnumerable<IGeoTag> FindTags(GeoTagFinder finder)
         {
-            foreach (IGeoTag tag in m_tags.Values)
+            // A copy, because the web services add tags on other threads while the map draws.
+            List<IGeoTag> tags;
+            lock (m_tags.SyncRoot)
+                tags = new List<IGeoTag>(m_tags.Values);
+            foreach (IGeoTag tag in tags)
             {
                 if (tag.Expires > DateTime.MinValue && tag.Expires < DateTime.Now)
                     continue;

@@ -104,6 +104,19 @@ namespace Evvador.Windows.Controls
             {
                 m_timer.Dispose();
             }
+            // The timer runs on a pool thread; the buffer and the owner are touched on the owner's
+            // thread. A tick after the owner is gone is dropped.
+            try
+            {
+                m_owner.BeginInvoke(new MethodInvoker(Refresh));
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+
+        private void Refresh()
+        {
             InitializeBackBuffer();
             m_owner.Invalidate(this.Position);
         }
