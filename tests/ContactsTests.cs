@@ -49,6 +49,7 @@ namespace Evvador.Tests
             resolver.Register<IConfigEventPublisher>(fakes);
             resolver.Register<ILocationEngine>(fakes);
             resolver.Register<IPublisher<IWebServiceScheduleObserver>>(fakes);
+            resolver.Register<IMapObserver>(fakes);
             resolver.Register<ContactManager>(new ContactManager());
             resolver.Register<GeoTagManager>(new GeoTagManager());
             IPresentationChooser chooser = new PresentationChooser();
@@ -126,8 +127,9 @@ namespace Evvador.Tests
             Assert.Equal(string.Format(expected, seen.ToShortDateString()), info);
         }
 
-        public class Fakes : ILocationEngine, IConfigEventPublisher, IPublisher<IWebServiceScheduleObserver>
+        public class Fakes : ILocationEngine, IConfigEventPublisher, IPublisher<IWebServiceScheduleObserver>, IMapObserver
         {
+            public void MapChanged(object sender, MapChangedEventArgs e) { }
             private List<ILocationObserver> m_observers = new List<ILocationObserver>();
 
             public IConfig Config { get; set; }

@@ -155,6 +155,7 @@ namespace Evvador.Tests
             resolver.Register<ContactManager>(null);
             resolver.Register<GeoTagManager>(null);
             resolver.Register<IPublisher<IWebServiceScheduleObserver>>(new FakePublisher());
+            resolver.Register<IMapObserver>(new FakePublisher());
             IoC.Initialize(resolver);
             MapScreenPresenter presenter = new MapScreenPresenter(screen);
             presenter.Initialize();
@@ -261,8 +262,9 @@ namespace Evvador.Tests
         }
     }
 
-    internal class FakePublisher : IConfigEventPublisher, IPublisher<IWebServiceScheduleObserver>
+    internal class FakePublisher : IConfigEventPublisher, IPublisher<IWebServiceScheduleObserver>, IMapObserver
     {
+        public void MapChanged(object sender, MapChangedEventArgs e) { }
         private List<IConfigObserver> m_observers = new List<IConfigObserver>();
         private Config m_config = new Config();
 
@@ -293,7 +295,8 @@ namespace Evvador.Tests
         public void AddNotification(string message, TimeSpan duration) { Notifications.Add(message); }
         public void EnsureMapControls() { }
         public bool MapInMapVisible { get; set; }
-        public IMapControlObserver MapPresenter { get { return null; } }
+        public IMapControlObserver MapPresenter { get { return m_map; } }
+        private FakeMapControlObserver m_map = new FakeMapControlObserver();
         public int CurrentZoom { get; set; }
         public IPresenter Presenter { get; set; }
         public string Title { get; set; }
@@ -303,6 +306,24 @@ namespace Evvador.Tests
         public void ShowDialog() { }
         public void ExceptionThrown(Exception ex) { throw ex; }
         public bool Visible { get; set; }
+    }
+
+    internal class FakeMapControlObserver : IMapControlObserver
+    {
+        public event MapChangedEventHandler MapChanged;
+        public void Resize() { }
+        public void Shift(int bearing, int pixelDistance) { }
+        public void SetZoom(int level) { }
+        public void EndTracking() { }
+        public void Track(ITrackable subject, int initialZoom) { }
+        public IPosition GetPositionOfCoordinateOnTile(int[] tileXY) { return null; }
+        public int[] GetOffsetOfCoordinateFromOrigin(ICoordinate coordinate) { return null; }
+        public void EnsureOverlays() { }
+        public int ScrollSize { set { } }
+        public void ConfigureMenu(IMenuState state) { }
+        public void Initialize() { }
+        public IView View { get { return null; } }
+        public void Dispose() { }
     }
 
     internal class FakeGpsProvider : IGpsProvider

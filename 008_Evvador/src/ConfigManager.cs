@@ -151,6 +151,7 @@ namespace Evvador
             memoryStream.Seek(0, SeekOrigin.Begin);
             FileStream configFileStream = new FileStream(m_configPath, FileMode.Open, FileAccess.Write, FileShare.Write);
             StreamUtility.ReadWriteStream(memoryStream, configFileStream);
+            configFileStream.Close();
         }
 
         private XmlTextWriter GetConfigXmlTextWriter()
