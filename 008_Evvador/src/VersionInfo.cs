@@ -105,10 +105,5 @@ namespace Evvador
         {
             return Compare(a, b) < 0;
         }
-
-        public override string ToString()
-        {
-            return Version;
-        }
     }
 }

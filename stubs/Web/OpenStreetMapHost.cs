@@ -2,7 +2,6 @@
 // mirrors): GET /{z}/{x}/{y}.png answers a drawn tile. The settings' provider Url template is
 // http://tile.openstreetmap.org/{z}/{x}/{y}.png (OpenStreetMapService fills {z} with 17 - zoom).
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Text.RegularExpressions;
 
 namespace Evvador.Web
@@ -37,7 +36,7 @@ namespace Evvador.Web
                 return;
             }
             byte[] png = m_drawer.Draw(z, x, y, Color.FromArgb(242, 239, 233),
-                                       string.Format("OSM {0}/{1}/{2}", z, x, y), "tile.openstreetmap.org", ImageFormat.Png);
+                                       string.Format("OSM {0}/{1}/{2}", z, x, y), "tile.openstreetmap.org");
             exchange.Send(200, "image/png", png);
         }
     }

@@ -52,7 +52,7 @@ namespace Evvador.Web
         }
 
         /// <summary>Draws tile z/x/y with a title (provider and numbers) and extra lines of text.</summary>
-        public byte[] Draw(int z, int x, int y, Color background, string title, string subtitle, ImageFormat format)
+        public byte[] Draw(int z, int x, int y, Color background, string title, string subtitle)
         {
             double north = Latitude(z, y), south = Latitude(z, y + 1);
             double west = Longitude(z, x), east = Longitude(z, x + 1);
@@ -66,7 +66,7 @@ namespace Evvador.Web
                     }
                     using (MemoryStream memory = new MemoryStream())
                     {
-                        bitmap.Save(memory, format);
+                        bitmap.Save(memory, ImageFormat.Png);
                         return memory.ToArray();
                     }
                 }

@@ -1,17 +1,16 @@
 // The web stand-in for the Virtual Earth tile servers (any host under virtualearth.net, e.g.
-// r0.ortho.tiles.virtualearth.net): GET /tiles/{r|a|h}{quadkey}.{png|jpeg}[?g=..] answers a drawn
-// tile for the quadkey. The settings' provider Url template is
+// r0.ortho.tiles.virtualearth.net): GET /tiles/r{quadkey}.png[?g=..] answers a drawn road tile for
+// the quadkey. The settings' provider Url template is
 // http://r0.ortho.tiles.virtualearth.net/tiles/r{0}.png?g=45 (VirtualEarthMapService puts the
 // quadkey in {0}).
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Text.RegularExpressions;
 
 namespace Evvador.Web
 {
     public class VirtualEarthHost : WebHost
     {
-        private static readonly Regex s_path = new Regex(@"^/tiles/([rah])([0-3]{0,24})\.(png|jpeg|jpg|gif)$");
+        private static readonly Regex s_path = new Regex(@"^/tiles/r([0-3]{0,24})\.png$");
         private TileDrawer m_drawer;
 
         public VirtualEarthHost(TileDrawer drawer)
@@ -29,11 +28,10 @@ namespace Evvador.Web
             Match m = s_path.Match(exchange.Path);
             if (!m.Success)
             {
-                exchange.SendText(404, "Expected /tiles/{r|a|h}{quadkey}.png");
+                exchange.SendText(404, "Expected /tiles/r{quadkey}.png");
                 return;
             }
-            string style = m.Groups[1].Value;
-            string quadkey = m.Groups[2].Value;
+            string quadkey = m.Groups[1].Value;
 
             // One digit per level, most significant first: bit 1 is x, bit 2 is y.
             int z = quadkey.Length, x = 0, y = 0;
@@ -44,15 +42,10 @@ namespace Evvador.Web
                 y = (y << 1) | ((d >> 1) & 1);
             }
 
-            Color background = style == "a" ? Color.FromArgb(214, 226, 206)
-                             : style == "h" ? Color.FromArgb(226, 220, 206)
-                             : Color.FromArgb(224, 234, 246);
-            bool jpeg = m.Groups[3].Value.StartsWith("j");
-            byte[] image = m_drawer.Draw(z, x, y, background,
-                                         "VE " + (quadkey.Length > 0 ? quadkey : "(root)"),
-                                         string.Format("z/x/y {0}/{1}/{2}  {3}", z, x, y, style == "a" ? "aerial" : style == "h" ? "hybrid" : "road"),
-                                         jpeg ? ImageFormat.Jpeg : ImageFormat.Png);
-            exchange.Send(200, jpeg ? "image/jpeg" : "image/png", image);
+            byte[] png = m_drawer.Draw(z, x, y, Color.FromArgb(224, 234, 246),
+                                       "VE " + (quadkey.Length > 0 ? quadkey : "(root)"),
+                                       string.Format("z/x/y {0}/{1}/{2}", z, x, y));
+            exchange.Send(200, "image/png", png);
         }
     }
 }

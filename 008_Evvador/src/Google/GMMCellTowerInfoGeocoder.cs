@@ -18,14 +18,12 @@ namespace Evvador.Google
     /// </summary>
     public class GMMCellTowerInfoGeocoder : CellTowerInfoGeocoder
     {
-        public const string DefaultUrl = "http://www.google.com/glm/mmap";
         private const int c_requestLength = 55;
         private const byte c_cellLookup = 0x1B;
 
         private string m_url;
-        private int m_timeout = 30000;
 
-        public GMMCellTowerInfoGeocoder() : this(DefaultUrl)
+        public GMMCellTowerInfoGeocoder() : this("http://www.google.com/glm/mmap")
         {
         }
 
@@ -34,16 +32,9 @@ namespace Evvador.Google
             m_url = url;
         }
 
-        public string Url
-        {
-            get { return m_url; }
-        }
-
         public override ICoordinate Geocode(ICellTowerInfo cellTowerInfo)
         {
-            if (cellTowerInfo == null ||
-                (cellTowerInfo.MobileCountryCode == 0 && cellTowerInfo.MobileNetworkCode == 0 &&
-                 cellTowerInfo.LocationAreaCode == 0 && cellTowerInfo.CellID == 0))
+            if (CellTowerInfo.Empty.Equals(cellTowerInfo))
             {
                 return Coordinate.Empty;
             }
@@ -55,7 +46,7 @@ namespace Evvador.Google
             http.ContentType = "application/binary";
             http.ContentLength = request.Length;
             http.KeepAlive = false;
-            http.Timeout = m_timeout;
+            http.Timeout = 30000;
             http.ServicePoint.Expect100Continue = false;
 
             using (Stream body = http.GetRequestStream())
@@ -66,19 +57,12 @@ namespace Evvador.Google
             using (HttpWebResponse response = (HttpWebResponse)http.GetResponse())
             using (Stream stream = response.GetResponseStream())
             {
-                MemoryStream reply = new MemoryStream();
-                byte[] chunk = new byte[256];
-                int read;
-                while ((read = stream.Read(chunk, 0, chunk.Length)) > 0)
-                {
-                    reply.Write(chunk, 0, read);
-                }
-                return ParseResponse(reply.ToArray());
+                return ParseResponse(StreamUtility.CopyToMemoryStream(stream).ToArray());
             }
         }
 
         /// <summary>The 55-byte request for one cell.</summary>
-        public static byte[] CreateRequest(ICellTowerInfo cellTowerInfo)
+        private static byte[] CreateRequest(ICellTowerInfo cellTowerInfo)
         {
             byte[] data = new byte[c_requestLength];
             WriteInt16(data, 0, 0x0E);
@@ -98,7 +82,7 @@ namespace Evvador.Google
         }
 
         /// <summary>The coordinate in a reply, or Coordinate.Empty for a non-zero status or a short reply.</summary>
-        public static ICoordinate ParseResponse(byte[] data)
+        private static ICoordinate ParseResponse(byte[] data)
         {
             if (data == null || data.Length < 7 || data[2] != c_cellLookup)
                 return Coordinate.Empty;

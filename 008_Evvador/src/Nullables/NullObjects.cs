@@ -105,10 +105,6 @@ namespace Evvador.Nullables
         {
             throw new NotSupportedException();
         }
-
-        public override void Execute()
-        {
-        }
     }
     #endregion
 }

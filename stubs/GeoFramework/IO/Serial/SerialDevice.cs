@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Text;
-using GeoFramework.Gps.Nmea;
 
 namespace GeoFramework.IO.Serial
 {
@@ -94,7 +93,7 @@ namespace GeoFramework.IO.Serial
                     char c = (char)buffer[i];
                     if (c == '\n')
                     {
-                        if (NmeaSentence.Parse(line.ToString()) != null)
+                        if (line.ToString().StartsWith("$GP", StringComparison.Ordinal))
                             return true;
                         line.Length = 0;
                     }
