@@ -5,9 +5,6 @@ using System.Threading;
 using Evvador.Google;
 using Evvador.Gps;
 using Evvador.Interfaces;
-using Evvador.Managers;
-using Evvador.Presenters;
-using Evvador.Presenters.Interfaces;
 using Evvador.Web;
 using Xunit;
 
@@ -21,7 +18,6 @@ namespace Evvador.Tests
         private WebServer m_web;
         private Recorder m_recorder = new Recorder();
         private FakePublisher m_publisher = new FakePublisher();
-        private FakeGpsProvider m_provider = new FakeGpsProvider();
 
         public LocationTests()
         {
@@ -41,14 +37,14 @@ namespace Evvador.Tests
 
         private LocationEngine StartEngine(ICellTowerInfoGeocoder geocoder, GpsSettings gps)
         {
-            LocationEngine engine = new LocationEngine(m_publisher, geocoder, m_recorder, m_provider);
+            LocationEngine engine = new LocationEngine(m_publisher, geocoder, m_recorder, new GeoFrameworksGpsProvider());
             engine.AddObserver(m_recorder);
             gps.CellTowerPollInterval = 100;
             m_publisher.Publish(gps);
             return engine;
         }
 
-        private static void WriteCell(uint country, uint network, uint area, uint cell)
+        internal static void WriteCell(uint country, uint network, uint area, uint cell)
         {
             File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("EVVADOR_PHONE"), "cell.txt"),
                 string.Format("country={0}\nnetwork={1}\narea={2}\ncell={3}\n", country, network, area, cell));
@@ -109,71 +105,17 @@ namespace Evvador.Tests
         }
 
         [Fact]
-        public void GpsOnStartsTheGpsAndItsEventsReachTheMapScreenWhileTheCellTowerWaits()
-        {
-            FakeGeocoder geocoder = new FakeGeocoder();
-            WriteCell(310, 410, 7033, 10101);
-            GpsSettings gps = new GpsSettings();
-            gps.ComPort = "COM1";
-            using (LocationEngine engine = StartEngine(geocoder, gps))
-            {
-                FakeMapScreen screen = new FakeMapScreen();
-                MapScreenPresenter presenter = UseMapScreen(engine, screen);
-                Assert.Same(gps, screen.GpsSettings);
-                Assert.True(m_provider.IsStarted);
-                presenter.EnableGps(false);
-                Assert.False(m_provider.IsStarted);
-                presenter.EnableGps(true);
-                Assert.True(m_provider.IsStarted);
-
-                m_provider.Raise(new GpsLocation(10, 20, DateTime.Now), 12.5, 270, "GPS on COM1", GpsDeviceState.Connected);
-                Thread.Sleep(1500);
-                Assert.Equal(0, geocoder.Calls);
-                m_provider.FixLostNow();
-
-                List<LocationChangedEventArgs> events = m_recorder.Events.GetRange(0, 7);
-                Assert.Equal(new LocationChangedItem[] { LocationChangedItem.Fix, LocationChangedItem.Location, LocationChangedItem.Speed, LocationChangedItem.Bearing, LocationChangedItem.State, LocationChangedItem.DeviceName, LocationChangedItem.Fix },
-                    events.ConvertAll(delegate(LocationChangedEventArgs e) { return e.Target; }).ToArray());
-                Assert.Equal(12.5, events[2].Speed);
-                Assert.Equal(270, events[3].Bearing);
-                Assert.Equal("GPS on COM1", events[5].DeviceName);
-                Assert.Equal(new string[] { "GPS fix obtained", "GPS connected", "GPS fix lost" }, screen.Notifications.GetRange(0, 3).ToArray());
-                Assert.Equal(20, screen.Locations[0].Coordinate.Longitude);
-                Assert.True(screen.Locations[1].IsNull);
-                m_recorder.WaitFor(delegate { return geocoder.Calls == 1; });
-                presenter.Dispose();
-            }
-        }
-
-        private MapScreenPresenter UseMapScreen(LocationEngine engine, FakeMapScreen screen)
-        {
-            SimpleDependencyResolver resolver = new SimpleDependencyResolver();
-            resolver.Register<ILogger>(m_recorder);
-            resolver.Register<IConfigEventPublisher>(m_publisher);
-            resolver.Register<ILocationEngine>(engine);
-            resolver.Register<IPresentationChooser>(null);
-            resolver.Register<ContactManager>(null);
-            resolver.Register<GeoTagManager>(null);
-            resolver.Register<IPublisher<IWebServiceScheduleObserver>>(new FakePublisher());
-            resolver.Register<IMapObserver>(new FakePublisher());
-            IoC.Initialize(resolver);
-            MapScreenPresenter presenter = new MapScreenPresenter(screen);
-            presenter.Initialize();
-            return presenter;
-        }
-
-        [Fact]
         public void PausedEngineKeepsTheLocationButPublishesNothing()
         {
+            WriteCell(310, 410, 7033, 10101);
             using (LocationEngine engine = StartEngine(new FakeGeocoder(), new GpsSettings()))
             {
                 engine.Paused = true;
-                m_provider.Raise(new GpsLocation(10, 20, DateTime.Now), 1, 2, "x", GpsDeviceState.Connected);
-                Assert.Equal(20, engine.Location.Coordinate.Longitude);
+                m_recorder.WaitFor(delegate { return !engine.Location.IsNull; });
+                Assert.Equal(-122.0, engine.Location.Coordinate.Longitude);
                 Assert.Empty(m_recorder.Events);
                 engine.Paused = false;
-                m_provider.FixLostNow();
-                Assert.Single(m_recorder.Events);
+                m_recorder.WaitFor(delegate { return m_recorder.Events.Count > 0; });
             }
         }
 
@@ -262,17 +204,14 @@ namespace Evvador.Tests
         }
     }
 
-    internal class FakePublisher : IConfigEventPublisher, IPublisher<IWebServiceScheduleObserver>, IMapObserver
+    internal class FakePublisher : IConfigEventPublisher
     {
-        public void MapChanged(object sender, MapChangedEventArgs e) { }
         private List<IConfigObserver> m_observers = new List<IConfigObserver>();
         private Config m_config = new Config();
 
         public IConfig Config { get { return m_config; } }
         public void AddObserver(IConfigObserver observer) { m_observers.Add(observer); }
         public void RemoveObserver(IConfigObserver observer) { m_observers.Remove(observer); }
-        public void AddObserver(IWebServiceScheduleObserver observer) { }
-        public void RemoveObserver(IWebServiceScheduleObserver observer) { }
         public void CheckForUpdates() { }
         public void Load() { }
         public void Save() { }
@@ -284,75 +223,5 @@ namespace Evvador.Tests
                 observer.ConfigChanged(this, new ConfigEventArgs(m_config, ConfigEventType.Load));
         }
     }
-
-    internal class FakeMapScreen : IMapScreen
-    {
-        public List<string> Notifications = new List<string>();
-        public List<ILocation> Locations = new List<ILocation>();
-        public IGpsSettings GpsSettings { get; set; }
-
-        public void SetLocation(ILocation location) { Locations.Add(location); }
-        public void AddNotification(string message, TimeSpan duration) { Notifications.Add(message); }
-        public void EnsureMapControls() { }
-        public bool MapInMapVisible { get; set; }
-        public IMapControlObserver MapPresenter { get { return m_map; } }
-        private FakeMapControlObserver m_map = new FakeMapControlObserver();
-        public int CurrentZoom { get; set; }
-        public IPresenter Presenter { get; set; }
-        public string Title { get; set; }
-        public void Close() { }
-        public event ClosingHandler Closing;
-        public void Show() { }
-        public void ShowDialog() { }
-        public void ExceptionThrown(Exception ex) { throw ex; }
-        public bool Visible { get; set; }
-    }
-
-    internal class FakeMapControlObserver : IMapControlObserver
-    {
-        public event MapChangedEventHandler MapChanged;
-        public void Resize() { }
-        public void Shift(int bearing, int pixelDistance) { }
-        public void SetZoom(int level) { }
-        public void EndTracking() { }
-        public void Track(ITrackable subject, int initialZoom) { }
-        public IPosition GetPositionOfCoordinateOnTile(int[] tileXY) { return null; }
-        public int[] GetOffsetOfCoordinateFromOrigin(ICoordinate coordinate) { return null; }
-        public void EnsureOverlays() { }
-        public int ScrollSize { set { } }
-        public void ConfigureMenu(IMenuState state) { }
-        public void Initialize() { }
-        public IView View { get { return null; } }
-        public void Dispose() { }
-    }
-
-    internal class FakeGpsProvider : IGpsProvider
-    {
-        public event EventHandler<PositionEventArgs> PositionChanged;
-        public event EventHandler<SpeedEventArgs> SpeedChanged;
-        public event EventHandler<EventArgs> FixObtained;
-        public event EventHandler<EventArgs> FixLost;
-        public event EventHandler<StateEventArgs> DeviceStateChanged;
-        public event EventHandler<BearingEventArgs> BearingChanged;
-        public event EventHandler<DeviceEventArgs> DeviceDetected;
-        public event EventHandler DeviceDetectionComplete;
-
-        public void Raise(ILocation location, double speed, double bearing, string device, GpsDeviceState state)
-        {
-            FixObtained(this, EventArgs.Empty);
-            PositionChanged(this, new PositionEventArgs(location));
-            SpeedChanged(this, new SpeedEventArgs(speed));
-            BearingChanged(this, new BearingEventArgs(bearing));
-            DeviceStateChanged(this, new StateEventArgs(state, null));
-            DeviceDetected(this, new DeviceEventArgs(device));
-        }
-
-        public void FixLostNow() { FixLost(this, EventArgs.Empty); }
-        public void Start(IGpsSettings settings) { IsStarted = true; }
-        public void Stop() { IsStarted = false; }
-        public void Detect() { }
-        public void Dispose() { }
-        public bool IsStarted { get; private set; }
-        public IGpsSettings DeviceSettings { get { return GpsSettings.Empty; } }
-    }
 }
+

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -127,6 +128,10 @@ namespace Evvador.Tests
             presenter.Resize();
             m_location.Publish(portland);
             Assert.Equal(locationFirst ? new[] { "1:1" } : new[] { "12:1", "1:2048" }, view.Zooms.ToArray());
+            // The user's own level 12 (the startup level) stays on the next location.
+            presenter.SetZoom(12);
+            m_location.Publish(portland);
+            Assert.StartsWith("12:", view.Zooms[view.Zooms.Count - 1]);
         }
 
         [Theory]
@@ -151,8 +156,11 @@ namespace Evvador.Tests
             {
                 screen.ClientSize = new Size(176, 200);
                 Assert.Equal(12, screen.CurrentZoom);
+                MenuItem zoomOut = (MenuItem)typeof(MapScreen).GetField("menuZoomOut", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                Assert.False(zoomOut.Enabled);
                 screen.CurrentZoom--;
                 Assert.Equal(11, screen.CurrentZoom);
+                Assert.True(zoomOut.Enabled);
                 screen.CurrentZoom = 5;
                 Assert.Equal(5, screen.CurrentZoom);
             }
@@ -201,6 +209,30 @@ namespace Evvador.Tests
                     red += c.R > 200 && c.G < 80 && c.B < 80 ? 1 : 0;
                 }
             Assert.Equal(drawn, white > 300 ? "bubble" : shot.GetPixel(99, 99).ToArgb() == Color.Blue.ToArgb() ? "dot" : red > 20 ? "pin" : "none");
+        }
+
+        [Fact]
+        public void NoteBubbleIsSizedToItsTagsTitleAndTextAndDrawn()
+        {
+            Control map = new Control();
+            map.Size = new Size(200, 200);
+            NoteMarker empty = new NoteMarker(map, new GeoTag());
+            GeoTag tag = new GeoTag();
+            tag.Title = "Pike Place Market";
+            tag.Text = "Fish thrown daily";
+            NoteMarker note = new NoteMarker(map, tag);
+            note.Location = new Point(100, 100);
+            Assert.InRange(note.Width - empty.Width, 60, 200);
+            Assert.InRange(note.GetBubbleHeight() - empty.GetBubbleHeight(), 15, 60);
+
+            Bitmap shot = new Bitmap(200, 200);
+            using (Graphics g = Graphics.FromImage(shot))
+                note.Paint(g);
+            int white = 0;
+            for (int x = 0; x < 200; x++)
+                for (int y = 0; y < 200; y++)
+                    white += shot.GetPixel(x, y).ToArgb() == Color.White.ToArgb() ? 1 : 0;
+            Assert.True(white > note.Width * note.GetBubbleHeight() / 2);
         }
 
         [Fact]

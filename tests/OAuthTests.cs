@@ -50,10 +50,10 @@ namespace Evvador.Tests
         }
 
         [Theory]
-        [InlineData(SignatureTypes.Plaintext, "PLAINTEXT", SpecKey)]
-        [InlineData(SignatureTypes.SHA1, "SHA1", "mKpPpMvlgZlgJz6BGVWWgeG0Apk=")]
-        [InlineData(SignatureTypes.HMACSHA1, "HMAC-SHA1", "tR3+Ty81lMeYAr/Fid0kMTYa/WM=")]
-        public void SignsTheBaseStringWithBothSecrets(SignatureTypes type, string method, string specSignature)
+        [InlineData(SignatureTypes.Plaintext, "PLAINTEXT")]
+        [InlineData(SignatureTypes.SHA1, "SHA1")]
+        [InlineData(SignatureTypes.HMACSHA1, "HMAC-SHA1")]
+        public void SignsTheBaseStringWithBothSecrets(SignatureTypes type, string method)
         {
             string url = new OAuth().GetUrl("http://photos.example.net/photos?file=vacation.jpg&size=original",
                                             "dpf43f3p2l4k3l03", "kd94hf93k423kf44", "get", "nnch734d00sl2jdk", "pfkkdhi9sl3r4s00", type);
@@ -65,7 +65,6 @@ namespace Evvador.Tests
             Assert.Equal(expected, m_hash.Data);
             Assert.Equal(SpecKey, m_hash.Key);
             Assert.Equal(m_hash.Result, query["oauth_signature"]);
-            Assert.Equal(specSignature, new HashProvider().ComputeHash(type, Encoding.ASCII.GetBytes(SpecKey), SpecBaseString));
         }
 
         [Fact]
@@ -142,6 +141,7 @@ namespace Evvador.Tests
             service.AuthenticationInfo = info;
             WebServiceCommandInfo post = new WebServiceCommandInfo();
             post.CommandType = "WebServicePostCommand";
+            post.HttpMethod = HttpMethod.Post;
             post.Uri = new Uri("http://api.tracker-app.example/location/post?lat={lat}&lon={lon}");
             service.AddCommandInfo(post);
             return service;

@@ -26,10 +26,13 @@ namespace Evvador.Tests
             FakePublisher publisher = new FakePublisher();
             publisher.Config.SmsSettings.IsInterceptorEnabled = enabled;
             publisher.Config.SmsSettings.Passphrase = "wherru";
-            FakeGpsProvider provider = new FakeGpsProvider();
             Recorder logger = new Recorder();
-            LocationEngine engine = new LocationEngine(publisher, new FakeGeocoder(), logger, provider);
-            provider.Raise(new GpsLocation(51.5, -0.125, DateTime.Now), 0, 0, "x", GpsDeviceState.Connected);
+            FakeGeocoder geocoder = new FakeGeocoder();
+            geocoder.Result = new Coordinate(51.5, -0.125);
+            LocationTests.WriteCell(234, 15, 120, 4001);
+            LocationEngine engine = new LocationEngine(publisher, geocoder, logger, new GeoFrameworksGpsProvider());
+            publisher.Publish(new GpsSettings());
+            logger.WaitFor(delegate { return !engine.Location.IsNull; });
             SimpleDependencyResolver resolver = new SimpleDependencyResolver();
             resolver.Register<ILogger>(logger);
             resolver.Register<IConfigEventPublisher>(publisher);
@@ -48,6 +51,7 @@ namespace Evvador.Tests
                 Assert.Contains("51.5,-0.125", File.ReadAllText(sent[0]));
 
             manager.Dispose();
+            engine.Dispose();
             string late = Path.Combine(Folder("inbox"), number + "-late.txt");
             File.WriteAllText(late, number + "\nwherru\n");
             Thread.Sleep(1000);

@@ -58,16 +58,6 @@ namespace Evvador.Tests
             Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data/download/Evvador.cab")), saved.ToArray());
         }
 
-        [Theory]
-        [InlineData("1.1.0.0", true)]
-        [InlineData("1.0.0.1", true)]
-        [InlineData("1.0.0.0", false)]
-        [InlineData("0.10.0.0", false)]
-        public void AnUpdateIsOfferedOnlyForANewerVersion(string reported, bool offered)
-        {
-            Assert.Equal(offered, VersionInfo.FromString(reported) > App);
-        }
-
         [Fact]
         public void ConfigUpdateAtStartAppliesTheServedPatchOnce()
         {

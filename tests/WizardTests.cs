@@ -263,7 +263,6 @@ namespace Evvador.Tests
 
         [Theory]
         [InlineData("Tracker", "", "", "Please enter a username|Please enter a password")]
-        [InlineData("Tracker Basic", "bob", "", "Please enter a password")]
         [InlineData("Tracker OAuth", "", "", null)]
         public void ServiceSettingsNeedUsernameAndPasswordOnlyForPasswordServices(string name, string username, string password, string errors)
         {

@@ -192,7 +192,7 @@ namespace Evvador.Presenters
             if( m_trackerMode == TrackerMode.Subject )
                 FetchMap( m_trackingSubject.LastKnownLocation.Coordinate, m_mapZoom );
             else if( m_trackerMode == TrackerMode.Self && !m_me.LastKnownLocation.Coordinate.IsNull )
-                FetchMap( m_me.LastKnownLocation.Coordinate, m_mapZoom == m_mapSettings.StartupZoomLevel || m_mapZoom == 0 ? 1 : m_mapZoom );
+                FetchMap( m_me.LastKnownLocation.Coordinate, m_mapZoom == 0 || m_mapOrigin == m_mapSettings.StartupCoordinate ? 1 : m_mapZoom );
             else
             {
                 if( !m_mapOrigin.IsNull )

@@ -11,10 +11,9 @@
 //       signed with it (Accounts.Authenticate asks IsSignedWithAccessToken).
 // Consumers: Data/consumers.txt (key|secret|name). Signature methods: PLAINTEXT (the key),
 // HMAC-SHA1, and SHA1 (Base64 SHA1 of the base string, as Evvador's HashProvider makes it). The
-// base string covers the query-string parameters only and always starts with POST: Evvador signs
-// every request so (WebService passes "POST" whatever the command's method; its token requests are
-// POSTs). An unknown consumer or token, a bad signature, or an access token asked for before the
-// user approved answers 401.
+// base string covers the request's own method and its query-string parameters only. An unknown
+// consumer or token, a bad signature, or an access token asked for before the user approved
+// answers 401.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -202,7 +201,7 @@ namespace Evvador.Web
                 normalized.Append(normalized.Length > 0 ? "&" : string.Empty).Append(parameter[0]).Append('=').Append(parameter[1]);
 
             string baseUrl = url.Substring(0, question < 0 ? url.Length : question);
-            string baseString = "POST&" + Encode(baseUrl) + "&" + Encode(normalized.ToString());
+            string baseString = exchange.Method + "&" + Encode(baseUrl) + "&" + Encode(normalized.ToString());
             string key = Encode(consumerSecret) + "&" + Encode(tokenSecret);
             byte[] data = Encoding.ASCII.GetBytes(baseString);
             string expected;

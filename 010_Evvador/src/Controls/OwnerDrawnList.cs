@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using DrawItemEventArgs = Evvador.WindowsMobile.Controls.DrawItemEventArgs;
-using DrawItemEventHandler = Evvador.WindowsMobile.Controls.DrawItemEventHandler;
 using DrawItemState = Evvador.WindowsMobile.Controls.DrawItemState;
 
 namespace Evvador.Controls
@@ -21,7 +20,6 @@ namespace Evvador.Controls
         private bool m_showScrollbar;
 
         public event EventHandler SelectedIndexChanged;
-        public event DrawItemEventHandler DrawItem;
 
         public OwnerDrawnList()
         {
@@ -111,8 +109,6 @@ namespace Evvador.Controls
 
         protected virtual void OnDrawItem(object sender, DrawItemEventArgs e)
         {
-            if (DrawItem != null)
-                DrawItem(sender, e);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

@@ -283,6 +283,7 @@ namespace Evvador.WindowsMobile6.Professional
             lstServices.Columns.Add(columnHeader1);
             lstServices.FullRowSelect = true;
             lstServices.HeaderStyle = ColumnHeaderStyle.Nonclickable;
+            lstServices.MultiSelect = false;
             lstServices.Location = new Point(16, 17);
             lstServices.Name = "lstServices";
             lstServices.Size = new Size(209, 164);

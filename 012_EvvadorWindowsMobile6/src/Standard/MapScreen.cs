@@ -164,7 +164,8 @@ namespace Evvador.WindowsMobile6.Standard
 
 		private void menuZoomOut_Click(object sender, EventArgs e)
 		{
-			// A higher number is further out. Zoom In lowers it and is disabled at level 1.
+			// A higher number is further out. Zoom In lowers it and is disabled at level 1; Zoom Out is
+			// disabled at level 12.
 			CurrentZoom++;
 		}
 
@@ -204,6 +205,7 @@ namespace Evvador.WindowsMobile6.Standard
 				item.Checked = item.Text == e.Zoom.ToString();
 			}
 			menuZoomIn.Enabled = (e.Zoom != 1);
+			menuZoomOut.Enabled = (e.Zoom != 12);
 		}
 
 		private void menuQuit_Click(object sender, EventArgs e)

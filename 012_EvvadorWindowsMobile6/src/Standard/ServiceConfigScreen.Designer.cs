@@ -163,6 +163,7 @@ namespace Evvador.WindowsMobile6.Standard
             this.lstActions.Columns.Add(this.columnHeader2);
             this.lstActions.FullRowSelect = true;
             this.lstActions.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
+            this.lstActions.MultiSelect = false;
             this.lstActions.Location = new System.Drawing.Point(3, 0);
             this.lstActions.Name = "lstActions";
             this.lstActions.Size = new System.Drawing.Size(171, 136);

@@ -262,7 +262,10 @@ namespace Evvador.Windows.Controls
         {
             using (Graphics g = Graphics.FromImage(m_backBuffer))
             {
-                return System.Drawing.Size.Empty;
+                // The title line in the normal font above the text line in the small font.
+                Size title = g.MeasureString(m_tag.Title, m_fontNormal).ToSize();
+                Size text = g.MeasureString(m_tag.Text, m_fontSmall).ToSize();
+                return new Size(Math.Max(title.Width, text.Width), title.Height + text.Height);
             }
         }
 
@@ -316,6 +319,7 @@ namespace Evvador.Windows.Controls
             {
                 // Clearing to the key colour stops the previous frame showing through.
                 g.Clear(TransparentColor);
+                this.DrawBubble(g);
                 this.DrawPin(g);
                 // The source rectangle is the current Width and Height, so it assumes the buffer
                 // was rebuilt at that size.
@@ -334,6 +338,26 @@ namespace Evvador.Windows.Controls
                 int pinY = Height - m_pin.Height;
                 g.DrawIcon(m_pin, pinX, pinY);
             }
+        }
+
+        private void DrawBubble(Graphics g)
+        {
+            Point[] triangle;
+            Rectangle rect;
+            GetBubbleShapes(out triangle, out rect);
+
+            g.FillRectangle(m_rectBrush, rect);
+            g.FillPolygon(m_rectBrush, triangle);
+            g.DrawRectangle(m_rectBorderPen1, rect);
+            // The white line hides the border where the tail joins the bubble.
+            g.DrawLine(m_whitePen, triangle[1].X, triangle[1].Y, triangle[2].X, triangle[2].Y);
+            g.DrawLine(m_rectBorderPen1, triangle[0].X, triangle[0].Y, triangle[1].X, triangle[1].Y);
+            g.DrawLine(m_rectBorderPen1, triangle[0].X, triangle[0].Y, triangle[2].X, triangle[2].Y);
+
+            int x = rect.Left + m_textHorizontalPadding;
+            int y = rect.Top + m_textVerticalPadding;
+            g.DrawString(m_tag.Title, m_fontNormal, m_textBrush, x, y);
+            g.DrawString(m_tag.Text, m_fontSmall, m_textBrush, x, y + g.MeasureString(m_tag.Title, m_fontNormal).ToSize().Height);
         }
 
         /// <summary>
