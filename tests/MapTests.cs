@@ -166,6 +166,21 @@ namespace Evvador.Tests
             }
         }
 
+        [Fact]
+        public void HiddenMiniMapIsDrawnOnTheScreensThread()
+        {
+            using (MapScreen screen = new MapScreen())
+            {
+                Control miniMap = (Control)typeof(MapScreen).GetField("miniMapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                bool invokes = false;
+                Thread other = new Thread(delegate() { invokes = miniMap.InvokeRequired; });
+                other.Start();
+                other.Join();
+                Assert.False(miniMap.Visible);
+                Assert.True(invokes);
+            }
+        }
+
         [Theory]
         [InlineData(Keys.Left, 44, 0)]
         [InlineData(Keys.Right, -44, 0)]

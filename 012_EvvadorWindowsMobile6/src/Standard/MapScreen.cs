@@ -67,6 +67,10 @@ namespace Evvador.WindowsMobile6.Standard
 			// Touching the mini map in any way ends tracking and clears the notifications.
 			miniMapControl.Maximized += (e, f) => { EndTracking(); };
 			miniMapControl.Click += (e, f) => { EndTracking(); };
+			// Under Mono a hidden control has no handle and so never asks for Invoke: the mini map's
+			// handle is made here, inside the form's, so that its tiles and markers are drawn on
+			// this thread.
+			IntPtr miniMapHandle = Handle == IntPtr.Zero ? IntPtr.Zero : miniMapControl.Handle;
 			InitMapControl(mainMapControl);
 			InitMapControl(miniMapControl);
 		}
