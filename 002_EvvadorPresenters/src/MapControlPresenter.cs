@@ -191,6 +191,8 @@ namespace Evvador.Presenters
             // Track mode needs a non-null subject. EndTracking clears both together.
             if( m_trackerMode == TrackerMode.Subject )
                 FetchMap( m_trackingSubject.LastKnownLocation.Coordinate, m_mapZoom );
+            // A map still at the startup coordinate zooms to level 1 on the user's location; a
+            // level that the user chose stays.
             else if( m_trackerMode == TrackerMode.Self && !m_me.LastKnownLocation.Coordinate.IsNull )
                 FetchMap( m_me.LastKnownLocation.Coordinate, m_mapZoom == 0 || m_mapOrigin == m_mapSettings.StartupCoordinate ? 1 : m_mapZoom );
             else
