@@ -224,4 +224,3 @@ namespace Evvador.Tests
         }
     }
 }
-

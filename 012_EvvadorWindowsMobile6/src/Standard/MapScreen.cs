@@ -70,7 +70,8 @@ namespace Evvador.WindowsMobile6.Standard
 			// Under Mono a hidden control has no handle and so never asks for Invoke: the mini map's
 			// handle is made here, inside the form's, so that its tiles and markers are drawn on
 			// this thread.
-			IntPtr miniMapHandle = Handle == IntPtr.Zero ? IntPtr.Zero : miniMapControl.Handle;
+			IntPtr formHandle = Handle;
+			IntPtr miniMapHandle = miniMapControl.Handle;
 			InitMapControl(mainMapControl);
 			InitMapControl(miniMapControl);
 		}
