@@ -181,6 +181,30 @@ namespace Evvador.Tests
             }
         }
 
+        [Fact]
+        public void AfterTheMiniMapEndsTrackingAWideNotificationLeavesTheMapFillingTheScreen()
+        {
+            using (MapScreen screen = new MapScreen())
+            {
+                screen.Presenter = new MapScreenPresenter(screen);
+                Control miniMap = (Control)typeof(MapScreen).GetField("miniMapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                Control mainMap = (Control)typeof(MapScreen).GetField("mainMapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                screen.Show();
+                screen.MapInMapVisible = true;
+                // Touching the mini map gives it the focus, and its click ends tracking.
+                screen.ActiveControl = miniMap;
+                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(miniMap, new object[] { EventArgs.Empty });
+                screen.AddNotification("L:51.51,-0.13 posted to Tracker and more", TimeSpan.FromSeconds(1));
+                for (int i = 0; i < 30; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(100);
+                }
+                Assert.False(miniMap.Visible);
+                Assert.Equal(new Rectangle(Point.Empty, screen.ClientSize), mainMap.Bounds);
+            }
+        }
+
         [Theory]
         [InlineData(Keys.Left, 44, 0)]
         [InlineData(Keys.Right, -44, 0)]
@@ -227,15 +251,18 @@ namespace Evvador.Tests
         }
 
         [Fact]
-        public void NoteBubbleIsSizedToItsTagsTitleAndTextAndDrawn()
+        public void NoteBubbleIsSizedToItsTagsTitleAndTextAndDrawnAndOnlyTheNewestNotesTimerRuns()
         {
             Control map = new Control();
             map.Size = new Size(200, 200);
             NoteMarker empty = new NoteMarker(map, new GeoTag());
+            System.Threading.Timer first = NoteMarker.m_timer;
             GeoTag tag = new GeoTag();
             tag.Title = "Pike Place Market";
             tag.Text = "Fish thrown daily";
             NoteMarker note = new NoteMarker(map, tag);
+            // Each overlay round makes new notes: the timer a note replaces stops.
+            Assert.Throws<ObjectDisposedException>(() => first.Change(0, 0));
             note.Location = new Point(100, 100);
             Assert.InRange(note.Width - empty.Width, 60, 200);
             Assert.InRange(note.GetBubbleHeight() - empty.GetBubbleHeight(), 15, 60);

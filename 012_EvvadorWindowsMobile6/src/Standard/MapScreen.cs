@@ -267,6 +267,9 @@ namespace Evvador.WindowsMobile6.Standard
 
 		private void EndTracking()
 		{
+			// The touched mini map took the focus. The main map takes it back, or the form scrolls to
+			// the hidden mini map whenever a wide notification brings up a scroll bar.
+			ActiveControl = mainMapControl;
 			ClearNotification();
 			m_presenter.EndTracking();
 		}

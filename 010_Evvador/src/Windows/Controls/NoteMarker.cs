@@ -21,13 +21,13 @@ namespace Evvador.Windows.Controls
         /// </summary>
         private Bitmap m_backBuffer = new Bitmap(1, 1);
         /// <summary>
-        /// Static and shared by all instances. Each NoteMarker constructor assigns a new timer to
-        /// m_timer.
+        /// Static and shared by all instances. Each NoteMarker constructor disposes the timer it
+        /// replaces, so only the newest note's timer runs.
         /// </summary>
         public static AutoResetEvent m_autoResetEvent = new AutoResetEvent(false);
         public static System.Threading.Timer m_timer = null;
         /// <summary>
-        /// Redraw disposes m_timer once the TimerState count exceeds this value.
+        /// Redraw disposes m_timer once the TimerState count reaches this value.
         /// </summary>
         public const int iterations=100;
 
@@ -65,7 +65,9 @@ namespace Evvador.Windows.Controls
             m_locationEngine = IoC.Resolve<ILocationEngine>();
             TimerCallback callback = new TimerCallback(Redraw);
             // Redraw runs on a thread-pool thread every 5 seconds, first after 5 seconds. The new
-            // TimerState carries the count that Redraw checks.
+            // TimerState carries the count that Redraw raises on each tick.
+            if (m_timer != null)
+                m_timer.Dispose();
             m_timer = new System.Threading.Timer(callback, new TimerState(), TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5));
         }
 
@@ -85,7 +87,7 @@ namespace Evvador.Windows.Controls
         }
 
         /// <summary>
-        /// Timer state passed to Redraw. Its count is compared against iterations.
+        /// Timer state passed to Redraw. Its count of ticks is compared against iterations.
         /// </summary>
         internal class TimerState {
             public int count = 0;
@@ -100,7 +102,7 @@ namespace Evvador.Windows.Controls
         private void Redraw(object stateObject)
         {
             TimerState state = (TimerState)stateObject;
-            if (state.count > iterations)
+            if (++state.count >= iterations)
             {
                 m_timer.Dispose();
             }
@@ -310,7 +312,9 @@ namespace Evvador.Windows.Controls
         {
             // Width and Height change with the bounds state and the text, so Paint's source
             // rectangle only fits after this runs.
-            m_backBuffer = new Bitmap(Width, Height);
+            Bitmap buffer = new Bitmap(Width, Height);
+            m_backBuffer.Dispose();
+            m_backBuffer = buffer;
         }
 
         public override void Paint(Graphics gx)
