@@ -64,10 +64,10 @@ namespace Evvador.Windows.Controls
             m_imgAttr.SetColorKey(TransparentColor, TransparentColor);
             m_locationEngine = IoC.Resolve<ILocationEngine>();
             TimerCallback callback = new TimerCallback(Redraw);
-            // Redraw runs on a thread-pool thread every 5 seconds, first after 5 seconds. The new
-            // TimerState carries the count that Redraw raises on each tick.
             if (m_timer != null)
                 m_timer.Dispose();
+            // Redraw runs on a thread-pool thread every 5 seconds, first after 5 seconds. The new
+            // TimerState carries the count that Redraw raises on each tick.
             m_timer = new System.Threading.Timer(callback, new TimerState(), TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5));
         }
 
