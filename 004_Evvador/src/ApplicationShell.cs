@@ -206,11 +206,13 @@ namespace Evvador
                     
                     FileStream local = new FileStream(path, FileMode.Create, FileAccess.Write);
                     StreamUtility.ReadWriteStream(remote, local);
+                    local.Close();
+                    remote.Close();
 
                     ProcessInfo processInfo = new ProcessInfo();
                     if (Environment.OSVersion.Platform == PlatformID.WinCE)
                     {
-                        TearDown();
+                        Exit();
                         CreateProcess("\\Windows\\wceload.exe", "\"" + path + "\"", IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, new byte[128], processInfo);
                     }
                 }
