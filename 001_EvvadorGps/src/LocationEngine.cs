@@ -181,7 +181,8 @@ namespace Evvador.Gps
             {
                 ICellTowerInfo newCellTowerInfo = RIL.RIL.GetCellTowerInfo();
                 // For an unchanged tower, the last location is published again with the current
-                // time instead of being geocoded again.
+                // time instead of being geocoded again. While there is none yet (the tower gave no
+                // coordinate), nothing is published.
                 if (!newCellTowerInfo.Equals(m_cellTowerInfo))
                 {
                     // Stored even when geocoding gives no coordinate. The next tick then sees the
@@ -191,7 +192,7 @@ namespace Evvador.Gps
                     if (!coordinate.IsNull)
                         Location = new CellTowerLocation(coordinate, m_cellTowerInfo, DateTime.Now);
                 }
-                else
+                else if (!m_location.IsNull)
                 {
                     m_location.Date = DateTime.Now;
                     OnLocationChanged(new LocationChangedEventArgs((ILocation)m_location));
