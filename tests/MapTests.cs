@@ -224,6 +224,17 @@ namespace Evvador.Tests
             }
         }
 
+        [Fact]
+        public void MoveGoesTheWayOfThePixelOffset()
+        {
+            IMapService service = new OpenStreetMapService(OsmUrl, 256);
+            ICoordinate south = service.Move(Seattle, 1, 0, 100), east = service.Move(Seattle, 1, 100, 0);
+            Assert.True(south.Latitude < Seattle.Latitude);
+            Assert.Equal(Seattle.Longitude, south.Longitude, 6);
+            Assert.True(east.Longitude > Seattle.Longitude);
+            Assert.Equal(Seattle.Latitude, east.Latitude, 4);
+        }
+
         [Theory]
         [InlineData(false, MarkerStyle.Standard, "bubble")]
         [InlineData(false, MarkerStyle.Small, "dot")]
@@ -275,6 +286,15 @@ namespace Evvador.Tests
                 for (int y = 0; y < 200; y++)
                     white += shot.GetPixel(x, y).ToArgb() == Color.White.ToArgb() ? 1 : 0;
             Assert.True(white > note.Width * note.GetBubbleHeight() / 2);
+
+            // A person's bubble is rebuilt on each move; the buffer it replaces is freed.
+            Person person = new Person();
+            person.Name = "Bob";
+            PersonMarker bubble = new PersonMarker(map, person);
+            FieldInfo buffer = typeof(PersonMarker).GetField("m_backBuffer", BindingFlags.NonPublic | BindingFlags.Instance);
+            Bitmap replaced = (Bitmap)buffer.GetValue(bubble);
+            bubble.Location = new Point(100, 100);
+            Assert.Throws<ArgumentException>(() => replaced.Width);
         }
 
         [Fact]
@@ -288,6 +308,8 @@ namespace Evvador.Tests
             List<ITile> ready = new List<ITile>();
             handler.TileStarted += delegate(object s, TileEventArgs e) { lock (started) started.Add(e.Key); };
             handler.TileReady += delegate(object s, TileEventArgs e) { lock (ready) ready.Add(e.Tile); };
+            int finished = 0;
+            handler.MapFinished += delegate { Interlocked.Increment(ref finished); };
             Assert.True(handler.Fetch(Seattle, 3));
             WaitFor(delegate { return started.TrueForAll(cache.ContainsKey) && ready.Count == 4; });
 
@@ -297,6 +319,8 @@ namespace Evvador.Tests
             Assert.True(handler.Fetch(Seattle, 3));
             Assert.Equal(4, started.Count);
             Assert.Equal(8, ready.Count);
+            // Once per fetch, also when the tiles come from the cache.
+            Assert.Equal(2, finished);
 
             long first = cache[started[0]].Buffer.Length;
             cache.Add(started[0], new Tile(new byte[1]));
@@ -316,7 +340,12 @@ namespace Evvador.Tests
             public Bitmap Snapshot()
             {
                 Bitmap bitmap = new Bitmap(Width, Height);
-                OnPaint(new PaintEventArgs(Graphics.FromImage(bitmap), new Rectangle(0, 0, Width, Height)));
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, Width, Height)));
+                    // The paint event's Graphics is still the caller's after OnPaint.
+                    Assert.False(g.ClipBounds.IsEmpty);
+                }
                 return bitmap;
             }
         }

@@ -59,12 +59,11 @@ namespace Evvador.Mapping
             Queue<ITileCommand> commands = m_mapService.GetTileCommandQueue(coord, zoom);
 
             // If the queue is empty, MapStarted is raised but MapFinished never is.
+            // Every tile is counted before the first dispatch, so the count reaches zero only when
+            // the last tile of this fetch is done, whatever order they finish in.
+            Interlocked.Add(ref m_remainingWorkItems, commands.Count);
             while (commands.Count > 0)
             {
-                // Counted before dispatch, so each completion on any thread has an increment to
-                // match.
-                Interlocked.Increment(ref m_remainingWorkItems);
-
                 ITileCommand command = commands.Dequeue();
 
                 // A cached tile raises TileReady at once on the calling thread and is never

@@ -49,7 +49,8 @@ namespace Evvador
 			// this is the new hypotenuse value
 			double hyp = Math.Sqrt( Math.Pow(x, 2) + Math.Pow(y, 2) );
 
-			int brng = 36; 
+			// Degrees clockwise from north. Pixel y grows southward, so (0, 10) is 180 and (10, 0) 90.
+			int brng = (int)Math.Round(Math.Atan2(x, -y) * (180 / Math.PI));
 
 			return Shift(origin, brng, (int)hyp, degreePixels);
 		}
@@ -110,7 +111,7 @@ namespace Evvador
         {
 	        int vari = (int) l;
 	        int tile = 0;
-	        if (vari > tileSize)
+	        if (vari >= tileSize)
 	        {
 		        tile = vari / tileSize;
 	        }
@@ -120,7 +121,7 @@ namespace Evvador
         private static int ConvertToPixel(double l, int tileSize)
         {
 	        int res = (int) l;
-	        if (res > tileSize)
+	        if (res >= tileSize)
 	        {
 		        res = res % tileSize;
 	        }

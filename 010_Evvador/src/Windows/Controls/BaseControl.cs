@@ -52,12 +52,14 @@ namespace Evvador.Windows.Controls
         #region IDisposable Members
 
         /// <summary>
-        /// Reached only through an IDisposable reference, and it disposes only the presenter. A
-        /// presenter must have been set first.
+        /// Reached only through an IDisposable reference: disposes the presenter, if one is set,
+        /// and then the control itself.
         /// </summary>
         void IDisposable.Dispose()
         {
-            m_presenter.Dispose();
+            if (m_presenter != null)
+                m_presenter.Dispose();
+            this.Dispose();
         }
 
         #endregion //IDisposable Members

@@ -115,6 +115,7 @@ namespace Evvador.Windows.Controls
                 // The key colour must match the Clear above, or the margin is drawn.
                 attr.SetColorKey(TransparentColor, TransparentColor); //if the pixel has this color, don't draw it
                 gx.DrawImage(m_backBuffer, Position, 0, 0, m_backBuffer.Width, m_backBuffer.Height, GraphicsUnit.Pixel, attr);
+                attr.Dispose();
             }
         }
         #endregion

@@ -127,6 +127,8 @@ namespace Evvador.Windows.Controls
         /// </summary>
         public void SetBorderColor(Color color)
         {
+            if (m_borderPen != null)
+                m_borderPen.Dispose();
             m_borderPen = new Pen(color, 1);
         }
 
@@ -148,7 +150,9 @@ namespace Evvador.Windows.Controls
             }
 
             // The layer has 5 pixels of padding per axis, and the text is placed at (2,2).
+            Bitmap old = m_copyrightLayer;
             m_copyrightLayer = CreateBitmap(size.Width + m_copyrightBorder, size.Height + m_copyrightBorder);
+            old.Dispose();
 
             using (Graphics gfx = Graphics.FromImage(m_copyrightLayer))
             {
@@ -202,8 +206,8 @@ namespace Evvador.Windows.Controls
         }
 
         /// <summary>
-        /// The retry runs pending finalizers first, so undisposed bitmaps can release their native
-        /// memory. A second OutOfMemoryException propagates to the caller.
+        /// The retry collects garbage and runs pending finalizers first, so unreachable bitmaps can
+        /// release their native memory. A second OutOfMemoryException propagates to the caller.
         /// </summary>
         private Bitmap CreateBitmap(int width, int height)
         {
@@ -213,6 +217,7 @@ namespace Evvador.Windows.Controls
             }
             catch (OutOfMemoryException )
             {
+                GC.Collect();
                 GC.WaitForPendingFinalizers();
                 return new Bitmap(width, height);
             } 
@@ -283,8 +288,9 @@ namespace Evvador.Windows.Controls
             else
                 areaToPaint = new Rectangle(0, 0, Width, Height);
 
-            // An empty clip rectangle is treated as a request to repaint the whole control.
-            using (Graphics gfx = e.Graphics)
+            // An empty clip rectangle is treated as a request to repaint the whole control. The
+            // Graphics belongs to the paint event, so it is not disposed here.
+            Graphics gfx = e.Graphics;
             {
                 Rectangle src = new Rectangle();
                 // Control coordinates map to the map layer by shifting both axes by the unseen
@@ -461,7 +467,7 @@ namespace Evvador.Windows.Controls
             {
                 // Factors from 1/16 to 2 rescale the current map layer as a preview. Outside that
                 // range the layer is cleared and waits for new tiles. ZoomChanged is raised in
-                // both cases, but not if drawing throws, because the exception is swallowed.
+                // both cases, and also when drawing the preview throws.
                 if (factor >= 0.0625 && factor <= 2)
                 {
                     ZoomGraphics(factor);
@@ -471,12 +477,12 @@ namespace Evvador.Windows.Controls
                     ClearLayer(m_mapLayer, BackColor);
                     Invalidate();
                 }
-                OnZoomChanged(zoom);
 
             }
             catch (Exception)
             {
             }
+            OnZoomChanged(zoom);
         }
 
         private void OnZoomChanged(int zoom)

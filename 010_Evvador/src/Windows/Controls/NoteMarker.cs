@@ -130,7 +130,8 @@ namespace Evvador.Windows.Controls
 
         void owner_MouseDown(object sender, MouseEventArgs e)
         {
-            HitTest(e.X, e.Y);
+            if (HitTest(e.X, e.Y) && Click != null)
+                Click(this, EventArgs.Empty);
         }
 
         /// <summary>

@@ -59,6 +59,8 @@ namespace Evvador.Windows.Controls
             timer.Enabled = true;
             timer.Interval = 500;
             timer.Tick += new EventHandler(timer_Tick);
+            // The timer stops with the control, so it never ticks on a disposed one.
+            this.Disposed += delegate { timer.Dispose(); };
         }
 
         public Color QueuedMessageBackColor
@@ -142,6 +144,8 @@ namespace Evvador.Windows.Controls
             Graphics graph = Graphics.FromImage(fakeImage);
 
             SizeF stringSize = graph.MeasureString(base.Text, base.Font);
+            graph.Dispose();
+            fakeImage.Dispose();
 
             // Only the width follows the text: measured width plus the right text padding. The
             // height is left unchanged.

@@ -68,14 +68,16 @@ namespace Evvador.Windows.Controls
         /// <summary>
         /// Order matters: the pointer side needs m_rectSize, and Width/Height need both. The text
         /// is measured on the previous buffer, which is why a 1x1 bitmap exists before the first
-        /// call.
+        /// call; it is disposed once the new buffer replaces it.
         /// </summary>
         void InitializeBackBuffer()
         {
             m_rectSize = this.GetRectangleSize();
             m_pointerPosition = GetPointerPosition();
 
-            m_backBuffer = new Bitmap(this.Width, this.Height);
+            Bitmap buffer = new Bitmap(this.Width, this.Height);
+            m_backBuffer.Dispose();
+            m_backBuffer = buffer;
         }
 
         Size GetRectangleSize()
@@ -92,14 +94,14 @@ namespace Evvador.Windows.Controls
 
         /// <summary>
         /// Top/Bottom only when the centred bubble fits horizontally. Example: bubble 120 wide,
-        /// owner 240 wide gives X in 60..180. Bottom needs a full bubble height of room above the
-        /// point.
+        /// owner 240 wide gives X in 60..180. Bottom needs room above the point for the whole
+        /// marker: bubble, tail and, when visible, the pin.
         /// </summary>
         PointerPosition GetPointerPosition()
         {
             if (m_location.X >= (m_rectSize.Width / 2) && m_location.X <= (m_ownerSize.Width - (m_rectSize.Width / 2)))
             {
-                if (m_location.Y >= m_rectSize.Height)
+                if (m_location.Y >= m_rectSize.Height + m_bubbleTail + (IsPinVisible() ? m_pin.Height : 0))
                     return PointerPosition.Bottom;
                 else
                     return PointerPosition.Top;
