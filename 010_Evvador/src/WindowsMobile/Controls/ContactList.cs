@@ -107,7 +107,7 @@ namespace Evvador.WindowsMobile.Controls
         protected override void OnDrawItem(object sender, DrawItemEventArgs e)
         {
             Brush foreBrush;
-            if (e.State == DrawItemState.Selected)
+            if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
             {
                 e.DrawBackground(m_selectedBackColor);
                 foreBrush = new SolidBrush(m_selectedForeColor);
@@ -133,6 +133,7 @@ namespace Evvador.WindowsMobile.Controls
 
                 e.Graphics.DrawString(person.Name, boldFont, foreBrush, rc);
                 Size size = e.Graphics.MeasureString(person.Name, boldFont).ToSize();
+                boldFont.Dispose();
 
                 // The location text starts after the measured name plus the gap; e.g. a 60-pixel
                 // name drawn at X = 4 puts it at 68.
@@ -144,10 +145,12 @@ namespace Evvador.WindowsMobile.Controls
 
                 // The separator lies on Bounds.Bottom, the top row of the next item, which
                 // DrawBackground leaves unpainted.
-                e.Graphics.DrawLine(new Pen(Color.Black), 0, e.Bounds.Bottom, e.Bounds.Width, e.Bounds.Bottom);
+                using (Pen pen = new Pen(Color.Black))
+                    e.Graphics.DrawLine(pen, 0, e.Bounds.Bottom, e.Bounds.Width, e.Bounds.Bottom);
 
                 base.OnDrawItem(sender, e);
             }
+            foreBrush.Dispose();
         }
 
         /// <summary>

@@ -60,9 +60,9 @@ namespace Evvador.WindowsMobile.Controls
        public virtual void DrawBackground()
        {
            Brush b;
-           // Only a state equal to Selected gets the highlight colour; every other state fills
-           // with BackColor.
-           if (this.state == DrawItemState.Selected)
+           // A state that includes Selected, with Focus or not, gets the highlight colour; every
+           // other state fills with BackColor.
+           if ((this.state & DrawItemState.Selected) == DrawItemState.Selected)
            {
                b = new SolidBrush(SystemColors.Highlight);
            }
@@ -78,6 +78,7 @@ namespace Evvador.WindowsMobile.Controls
            rectBrush.Y += 1;
 
            this.graphics.FillRectangle(b, rectBrush);
+           b.Dispose();
        }
 
        /// <summary>
@@ -90,6 +91,7 @@ namespace Evvador.WindowsMobile.Controls
            rectBrush.Y += 1;
 
            this.graphics.FillRectangle(b, rectBrush);
+           b.Dispose();
        }
 
        public virtual void DrawFocusRectangle()
@@ -100,8 +102,8 @@ namespace Evvador.WindowsMobile.Controls
            rectangle.Width -= 1;
            rectangle.Inflate(-1, 0);
 
-           this.graphics.DrawRectangle(
-               new Pen(SystemColors.Highlight), rectangle);
+           using (Pen pen = new Pen(SystemColors.Highlight))
+               this.graphics.DrawRectangle(pen, rectangle);
        }
 
        #region Properties
