@@ -105,6 +105,13 @@ namespace Evvador.Tests
             post.Execute();
             Assert.Equal("L:47.61,-122.33 posted to Tracker OAuth", message);
             Assert.Equal(47.61, m_server.Accounts.GetPosition("alice").Latitude);
+
+            // A command sent with GET is signed for GET.
+            ((WebServiceCommandInfo)service.Commands[0]).HttpMethod = HttpMethod.Get;
+            post.Args.Location = new GpsLocation(47.62, -122.33, DateTime.Now);
+            post.Execute();
+            Assert.Equal("L:47.62,-122.33 posted to Tracker OAuth", message);
+            Assert.Equal(47.62, m_server.Accounts.GetPosition("alice").Latitude);
         }
 
         [Fact]

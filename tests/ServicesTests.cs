@@ -99,9 +99,12 @@ namespace Evvador.Tests
 
         internal static IWebService Service(string xml)
         {
-            IConfig config = new ConfigDeserializer().Deserialize(new XmlTextReader(new StringReader(
-                "<configuration><webServices><service name='S' enabled='true'>" + xml + "</service></webServices></configuration>")));
-            return config.WebServices["S"];
+            return Config("<service name='S' enabled='true'>" + xml + "</service>").WebServices["S"];
+        }
+
+        private static IConfig Config(string services)
+        {
+            return new ConfigDeserializer().Deserialize(new XmlTextReader(new StringReader("<configuration><webServices>" + services + "</webServices></configuration>")));
         }
 
         private static WebServiceCommandArgs At(ILocation location)
@@ -162,6 +165,34 @@ namespace Evvador.Tests
             Assert.Equal(2, m_recorder.Count<WebServicePostCommand>());
             Assert.Equal(1, m_recorder.Count<WebServiceVersionCheckerCommand>());
             Assert.Equal(3, m_recorder.Senders.Count);
+
+            // A map change runs only the map-aware commands; a type in other letter case throttles too.
+            invoker = new WebServiceInvoker(Service("<authentication mode='querystring' username='alice' password='wonderland'/>" +
+                "<command type='webservicetagfindercommand' enabled='true' interval='60' uri='http://api.tracker-app.example/tags?lat={lat}&amp;lon={lon}' deserializer='Evvador.MeldaZa.MeldaZaTagListDeserializer'/>" +
+                "<command type='WebServiceVersionCheckerCommand' enabled='true' interval='0' uri='http://api.tracker-app.example/version'/>"));
+            WebServiceCommandFinder finder = new WebServiceCommandFinder();
+            finder.CmdType = typeof(IMapAwareWebServiceCommand);
+            invoker.Invoke(At(Location.Empty), invoked, failed, finder);
+            invoker.Invoke(At(Location.Empty), invoked, failed, finder);
+            m_recorder.WaitFor(() => m_recorder.Senders.Count + m_recorder.Failed.Count >= 4);
+            Assert.Equal(1, m_recorder.Count<WebServiceTagFinderCommand>());
+            Assert.Equal(4, m_recorder.Senders.Count + m_recorder.Failed.Count);
+        }
+
+        [Fact]
+        public void AServiceDeletedFromTheSettingsIsNoLongerRun()
+        {
+            WebServiceScheduler scheduler = new WebServiceScheduler(new ConfigManager(null, null, new WindowsMobile.CryptoProvider()), new Engine());
+            scheduler.AddObserver(m_recorder);
+            scheduler.ConfigChanged(this, new ConfigEventArgs(Config("<service name='S' enabled='true'><command type='WebServiceVersionCheckerCommand' " +
+                                                                     "enabled='true' interval='0' uri='http://api.tracker-app.example/version'/></service>"), ConfigEventType.Load));
+            m_recorder.WaitFor(() => m_recorder.Invoked.Count > 0);
+            scheduler.ConfigChanged(this, new ConfigEventArgs(Config(""), ConfigEventType.Save));
+            Thread.Sleep(1500);
+            int runs = m_recorder.Invoked.Count;
+            Thread.Sleep(2500);
+            scheduler.Dispose();
+            Assert.Equal(runs, m_recorder.Invoked.Count);
         }
 
         [Fact]
@@ -185,12 +216,13 @@ namespace Evvador.Tests
         [InlineData("mode='querystring'", "Get", "http://h.example/p?lat=1.5&mcc=&username=alice&password=wonderland", null, "")]
         [InlineData("mode='querystring' signature='SHA1'", "Get", "http://h.example/p?lat=1.5&mcc=&username=alice&password=b6263bb14858294c08e4bdfceba90363e10d72b4", null, "")]
         [InlineData("mode='windows'", "Post", "http://h.example/p?lat=1.5&mcc=", "Basic YWxpY2U6d29uZGVybGFuZA==", "lat=1.5&")]
-        public void WebServiceBuildsTheRequestForEachAuthenticationMode(string mode, string method, string url, string authorization, string body)
+        [InlineData("mode='windows'", "Post", "http://h.example/p?lat=Caf%C3%A9%20%26%20Bar&mcc=", "Basic YWxpY2U6d29uZGVybGFuZA==", "lat=Caf%C3%A9%20%26%20Bar&", "Café & Bar")]
+        public void WebServiceBuildsTheRequestForEachAuthenticationMode(string mode, string method, string url, string authorization, string body, string lat = "1.5")
         {
             IWebService service = Service("<authentication " + mode + " username='alice' password='wonderland'/>" +
                                           "<command type='WebServicePostCommand' method='" + method + "' uri='http://h.example/p?lat={lat}&amp;mcc={mcc}'/>");
             CommandParameters parameters = new CommandParameters();
-            parameters.Add("lat", "1.5");
+            parameters.Add("lat", lat);
 
             IHttpRequestInfo request = service.GetHttpWebRequest(service.Commands[0], parameters);
 
@@ -212,6 +244,9 @@ namespace Evvador.Tests
             IPerson kept = contacts.FindContacts(new ContactFinder()).Single();
             Assert.Equal(47.7, kept.LastKnownLocation.Coordinate.Latitude);
             Assert.Equal(new[] { kept, kept }, updated);
+            IPerson same = Friend(47.7);
+            same.LastKnownLocation = kept.LastKnownLocation;
+            Assert.Single(new HashSet<IPerson> { kept, same });
         }
 
         private static IPerson Friend(double latitude)

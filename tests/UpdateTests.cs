@@ -26,7 +26,8 @@ namespace Evvador.Tests
 
         private string Settings(string xml)
         {
-            File.WriteAllText(Path.Combine(m_dir, "plain.config"), xml);
+            // A declaration straight before the root, as some editors save it.
+            File.WriteAllText(Path.Combine(m_dir, "plain.config"), "<?xml version='1.0'?>" + xml);
             string path = Path.Combine(m_dir, "settings.config");
             new ConfigManager(null, null, new WindowsMobile.CryptoProvider()).Encrypt(Path.Combine(m_dir, "plain.config"), path);
             return path;
@@ -95,6 +96,13 @@ namespace Evvador.Tests
             Assert.Equal(1, doc.SelectNodes("/configuration/notice").Count);
             Assert.Null(doc.SelectSingleNode("/configuration/scratch"));
             Assert.NotNull(doc.SelectSingleNode("/configuration/a"));
+
+            // Settings without a version take every compatible patch and then carry the last one's.
+            output = new StringWriter();
+            using (XmlTextWriter writer = new XmlTextWriter(output))
+                new ConfigIOUpdater(App, m_dir).Update(new XmlTextReader(new StringReader("<configuration><a/></configuration>")), writer);
+            doc.LoadXml(output.ToString());
+            Assert.Equal("2", doc.SelectSingleNode("/configuration/@version").Value);
         }
 
         [Fact]

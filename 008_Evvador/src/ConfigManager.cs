@@ -178,7 +178,10 @@ namespace Evvador
                 using (XmlTextReader xmlTextReader = new XmlTextReader(unencryptedPath))
                 {
                     xmlTextReader.XmlResolver = null;
-                    while (xmlTextReader.Read())
+                    xmlTextReader.Read();
+                    // WriteNode leaves the reader on the node after the one it copied, so no Read
+                    // comes between two calls.
+                    while (!xmlTextReader.EOF)
                     {
                         xmlTextWriter.WriteNode(xmlTextReader, true);
                     }

@@ -55,9 +55,11 @@ namespace Evvador
             foreach (ConfigUpdateFile updateFile in updateFiles)
             {
                 //update for each file in the collection
-                XmlTextReader entryReader = this.GetConfigEntryReader(updateFile.Filename);
-                IList<ConfigUpdateEntry> updateEntries = this.GetEntryList(entryReader);
-                entryReader.Close();
+                IList<ConfigUpdateEntry> updateEntries;
+                using (XmlTextReader entryReader = this.GetConfigEntryReader(updateFile.Filename))
+                {
+                    updateEntries = this.GetEntryList(entryReader);
+                }
 
                 foreach (ConfigUpdateEntry entry in updateEntries)
                 {
@@ -88,7 +90,9 @@ namespace Evvador
                 }
 
                 // After each file the root version becomes that file's num, so the output records
-                // the last patch applied.
+                // the last patch applied. A root without a version attribute gets one.
+                if (rootVerAttr == null)
+                    rootVerAttr = myDoc.DocumentElement.Attributes.Append(myDoc.CreateAttribute("version"));
                 rootVerAttr.Value = updateFile.ConfigVersion.ToString();
             }
             // Output is written only after every patch succeeds, so any exception leaves the

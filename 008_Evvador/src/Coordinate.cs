@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Evvador.Interfaces;
 using Evvador.Nullables;
 
@@ -40,9 +41,12 @@ namespace Evvador
             get { return NullCoordinate.Instance; }
         }
 
+        /// <summary>
+        /// Reads dotted decimals, such as "47.6", whatever the device's culture.
+        /// </summary>
         public static ICoordinate FromString(string lat, string lon)
         {
-            return new Coordinate(Convert.ToDouble(lat), Convert.ToDouble(lon));
+            return new Coordinate(Convert.ToDouble(lat, CultureInfo.InvariantCulture), Convert.ToDouble(lon, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -60,6 +64,11 @@ namespace Evvador
             Coordinate tc = obj as Coordinate;
             if (tc == null) return false;
             return (Equals(this.m_latitude, tc.Latitude) && Equals(this.m_longitude, tc.Longitude));
+        }
+
+        public override int GetHashCode()
+        {
+            return m_latitude.GetHashCode() ^ m_longitude.GetHashCode();
         }
 
         public bool IsNull

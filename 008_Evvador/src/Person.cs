@@ -133,5 +133,13 @@ namespace Evvador
             if (p == null) return false;
             return (Equals(this.ID, p.ID) && Equals(this.Name, p.Name) && Equals(this.LastKnownLocation, p.LastKnownLocation));
         }
+
+        /// <summary>
+        /// From ID and Name, which Equals compares too, so equal persons hash alike.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return (ID == null ? 0 : ID.GetHashCode()) ^ (Name == null ? 0 : Name.GetHashCode());
+        }
 	}
 }

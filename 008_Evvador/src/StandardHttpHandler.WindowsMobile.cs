@@ -61,12 +61,18 @@ namespace Evvador
                     HttpWebResponse response = (HttpWebResponse)http.GetResponse();
                     Stream stream = response.GetResponseStream();
                     object returnValue = null;
-                    if (deserializer != null)
+                    try
                     {
-                        returnValue = deserializer.Deserialize(stream);
+                        if (deserializer != null)
+                        {
+                            returnValue = deserializer.Deserialize(stream);
+                        }
                     }
-                    response.Close();
-                    stream.Close();
+                    finally
+                    {
+                        response.Close();
+                        stream.Close();
+                    }
                     return returnValue as T;
                 }
                 catch (Exception ex)
@@ -76,6 +82,7 @@ namespace Evvador
                     {
                         m_logger.Log(ex);
                     }
+                    CloseErrorResponse(ex);
                     retryCount++;
                     if (retryCount > requestInfo.Retries)
                     {
@@ -148,6 +155,7 @@ namespace Evvador
                     {
                         m_logger.Log(ex);
                     }
+                    CloseErrorResponse(ex);
                     retryCount++;
                     if (retryCount > requestInfo.Retries)
                     {
@@ -165,6 +173,16 @@ namespace Evvador
             }
         }
         #endregion
+        /// <summary>
+        /// An HTTP error reply comes with the WebException; it is closed so that its connection is
+        /// free for the next attempt.
+        /// </summary>
+        private static void CloseErrorResponse(Exception exception)
+        {
+            WebException webException = exception as WebException;
+            if (webException != null && webException.Response != null)
+                webException.Response.Close();
+        }
         /// <summary>
         /// A WebException with ReceiveFailure or ProtocolError (which includes HTTP error replies)
         /// is retryable, as is a SocketException whose ErrorCode is 0. Anything else is not.

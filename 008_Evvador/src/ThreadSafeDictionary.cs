@@ -5,8 +5,9 @@ using System.Collections.Generic;
 namespace Evvador
 {
     /// <summary>
-    /// Writes take the lock on SyncRoot. ContainsKey, the indexer getter, Contains, Count and
-    /// enumeration read the inner dictionary without it. Because Monitor locks are reentrant, a
+    /// Writes and the keyed reads (ContainsKey, the indexer getter, Contains) take the lock on
+    /// SyncRoot, so a read never meets a resize. Count and enumeration read the inner dictionary
+    /// without it. Because Monitor locks are reentrant, a
     /// caller holding SyncRoot can still call the locked members for multi-step work.
     /// </summary>
     public class ThreadSafeDictionary<TKey, TValue> : IDictionary<TKey, TValue>
@@ -42,8 +43,10 @@ namespace Evvador
         /// <returns></returns>
         public bool ContainsKey(TKey key)
         {
-            // BCL dictionary ContainsKey does not block
-            return m_dictionary.ContainsKey(key);
+            lock (SyncRoot)
+            {
+                return m_dictionary.ContainsKey(key);
+            }
         }
 
         /// <summary>
@@ -124,8 +127,10 @@ namespace Evvador
             // A missing key throws KeyNotFoundException.
             get
             {
-                // BCL dictionary getter does not block
-                return m_dictionary[key];
+                lock (SyncRoot)
+                {
+                    return m_dictionary[key];
+                }
             }
             set
             {
@@ -173,8 +178,10 @@ namespace Evvador
         /// <returns></returns>
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            // BCL dictionary does not block on contains
-            return ((ICollection<KeyValuePair<TKey, TValue>>)m_dictionary).Contains(item);
+            lock (SyncRoot)
+            {
+                return ((ICollection<KeyValuePair<TKey, TValue>>)m_dictionary).Contains(item);
+            }
         }
 
         /// <summary>

@@ -61,9 +61,10 @@ namespace Evvador
         {
             string url = cmdInfo.Uri.ToString();
             
+            // Values are escaped, so an & or = in an address is not read as a separator.
             foreach (var param in cmdParams.Params)
             {
-                url = url.Replace("{" + param.Key + "}", param.Value);
+                url = url.Replace("{" + param.Key + "}", Uri.EscapeDataString(param.Value));
             }
 
             var pattern = @"(?<p1>\?|\&)(?<p2>\w+=)\{\w+\}";
@@ -71,7 +72,7 @@ namespace Evvador
 
             url = Regex.Replace(url, pattern, evaluator, RegexOptions.IgnoreCase);
 
-            AppendAuthenticationInfoToUrl(ref url);
+            AppendAuthenticationInfoToUrl(ref url, cmdInfo.HttpMethod);
 
             var httpRequestInfo = new HttpRequestInfo(url, cmdInfo.HttpMethod);
 
@@ -81,7 +82,7 @@ namespace Evvador
                 var sb = new StringBuilder();
                 foreach (var param in cmdParams.Params)
                 {
-                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0}={1}&", param.Key, param.Value);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0}={1}&", param.Key, Uri.EscapeDataString(param.Value));
                 }
 
                 var data = enc.GetBytes(sb.ToString());
@@ -98,7 +99,7 @@ namespace Evvador
             return httpRequestInfo;
         }
 
-        private void AppendAuthenticationInfoToUrl(ref string url)
+        private void AppendAuthenticationInfoToUrl(ref string url, HttpMethod httpMethod)
         {
             if (AuthenticationInfo is QueryStringAuthentication)
             {
@@ -118,7 +119,8 @@ namespace Evvador
             {
                 var authInfo = AuthenticationInfo as OAuthAuthenticationInfo;
                 var oAuthInfo = new OAuth();
-                url = oAuthInfo.GetUrl(url, authInfo.Consumerkey, authInfo.Consumersecret, "POST", authInfo.Token, authInfo.Secret, authInfo.SignatureType);
+                // Signed with the method the request is sent with.
+                url = oAuthInfo.GetUrl(url, authInfo.Consumerkey, authInfo.Consumersecret, httpMethod.ToString().ToUpper(), authInfo.Token, authInfo.Secret, authInfo.SignatureType);
             }
         }
 

@@ -166,8 +166,8 @@ namespace Evvador.Services
             int levelSeen = 0;
             foreach (WebServiceCommand cmd in m_commands)
             {
-                // Matches the exact runtime class name, case-sensitive.
-                if (cmd.GetType().Name == typeName)
+                // Matches the runtime class name in any letter case, as CreateCommand does.
+                if (string.Compare(cmd.GetType().Name, typeName, true) == 0)
                 {
                     if (levelSeen == level)
                     {
@@ -190,11 +190,15 @@ namespace Evvador.Services
         /// </summary>
         private static WaitCallback dynamicInvokeShim = new WaitCallback(CommandInvoker);
 
+        /// <summary>
+        /// A finder with a CmdType passes only the commands whose class is or implements it.
+        /// </summary>
         public IEnumerable<IWebServiceCommandInfo> FindCommands(WebServiceCommandFinder finder)
         {
             foreach (IWebServiceCommandInfo cmdInfo in WebService.Commands)
             {
-                yield return cmdInfo;
+                if (finder.CmdType == null || finder.CmdType.IsInstanceOfType(CreateCommand(cmdInfo)))
+                    yield return cmdInfo;
             }
         }
     }

@@ -143,6 +143,12 @@ namespace Evvador.Services
                     m_invokers.Remove(itm.Name);
                 }
             }
+            // A service deleted from the config loses its invoker too.
+            foreach (string name in new List<string>(m_invokers.Keys))
+            {
+                if (!config.WebServices.ContainsKey(name))
+                    m_invokers.Remove(name);
+            }
         }
 
 

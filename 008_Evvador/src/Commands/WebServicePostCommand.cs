@@ -42,8 +42,8 @@ namespace Evvador.Commands
             if (m_cmdInfo.Uri.ToString().IndexOf("{address}") > 0)
             {
                 IAddress addr = m_geocoder.CoordinateToAddress(Args.Location.Coordinate);
-                // & becomes %26 so it is not read as a parameter separator.
-                parameters.Add("address", addr.FullAddress.Trim().Replace("&", "%26"));
+                // WebService escapes it, so an & is not read as a parameter separator.
+                parameters.Add("address", addr.FullAddress.Trim());
             }
             return parameters;
         }
