@@ -41,7 +41,7 @@ namespace Evvador.MeldaZa
                             IPerson per = new Person();
 
                             per.ID = split[0].Replace("\"", "").Trim();
-                            per.Name = split[5].Trim();
+                            per.Name = split[5].Replace("\"", "").Trim();
 
                             double lat = double.Parse(split[3].Trim(), nfi);
                             double lon = double.Parse(split[2].Trim(), nfi);

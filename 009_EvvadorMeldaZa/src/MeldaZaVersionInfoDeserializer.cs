@@ -15,22 +15,31 @@ namespace Evvador.MeldaZa
             StreamReader sr = new StreamReader(stream);
             IVersionInfo ret = VersionInfo.Empty;
 
-            while (!sr.EndOfStream)
+            try
             {
-                // Each non-empty line replaces the previous result, so the last one wins. With no
-                // such line, VersionInfo.Empty is returned.
-                string line = Convert.ToString(sr.ReadLine().Trim(), CultureInfo.InvariantCulture);
-                if (line.Length > 0)
+                while (!sr.EndOfStream)
                 {
-                    // Each line needs at least two quoted fields separated by "," and optional
-                    // whitespace: the version, then the download link.
-                    string[] split = Regex.Split(line, "\\\",\\s*\\\"");
+                    // Each version line replaces the previous result, so the last one wins. With no
+                    // such line, VersionInfo.Empty is returned.
+                    string line = Convert.ToString(sr.ReadLine().Trim(), CultureInfo.InvariantCulture);
+                    if (line.Length > 0)
+                    {
+                        // A version line has at least two quoted fields separated by "," and
+                        // optional whitespace: the version, then the download link. Other lines,
+                        // such as a status line, are skipped.
+                        string[] split = Regex.Split(line, "\\\",\\s*\\\"");
+                        if (split.Length < 2)
+                            continue;
 
-                    ret = VersionInfo.FromString(split[0].Replace("\"", "").Trim());
-                    ret.Url = split[1].Replace("\"", "").Trim();
+                        ret = VersionInfo.FromString(split[0].Replace("\"", "").Trim());
+                        ret.Url = split[1].Replace("\"", "").Trim();
+                    }
                 }
             }
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
             return ret;
         }
 

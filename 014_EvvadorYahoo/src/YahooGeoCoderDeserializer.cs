@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Evvador.Interfaces;
@@ -45,9 +46,9 @@ namespace Evvador.Yahoo
 
                 string latitude = node.SelectSingleNode("lcl:Latitude", nsmgr).InnerText;
                 string longitude = node.SelectSingleNode("lcl:Longitude", nsmgr).InnerText;
-                // Coordinates parse in the current culture; bad text throws and ends the whole
-                // read.
-                a.Shape = new CoordinatePoint(Convert.ToDouble(latitude), Convert.ToDouble(longitude));
+                // Coordinates are dotted decimals whatever the device's culture; bad text throws
+                // and ends the whole read.
+                a.Shape = new CoordinatePoint(Convert.ToDouble(latitude, CultureInfo.InvariantCulture), Convert.ToDouble(longitude, CultureInfo.InvariantCulture));
 
                 addresses.Add(a);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Evvador.Interfaces;
@@ -26,7 +27,7 @@ namespace Evvador.Yahoo
                   string latitude = node.SelectSingleNode("lcl:Latitude", nsmgr).InnerText;
                   string longitude = node.SelectSingleNode("lcl:Longitude", nsmgr).InnerText;
                   Address address = new Address();
-                  address.Shape = new CoordinatePoint(Convert.ToDouble(latitude), Convert.ToDouble(longitude));
+                  address.Shape = new CoordinatePoint(Convert.ToDouble(latitude, CultureInfo.InvariantCulture), Convert.ToDouble(longitude, CultureInfo.InvariantCulture));
 
                   string title = node.SelectSingleNode("lcl:Title", nsmgr).InnerText;
                   address.Name = title;
