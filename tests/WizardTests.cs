@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Evvador.Gps;
 using Evvador.Interfaces;
@@ -228,6 +229,17 @@ namespace Evvador.Tests
         }
 
         [Fact]
+        public void GpsScreenSelectsTheSavedPortAndBaudRateInItsBoundLists()
+        {
+            IGpsConfigScreen screen = View<IGpsConfigScreen>(typeof(GpsConfigScreenPresenter), typeof(GpsConfigScreen));
+            // As the presenter restores the settings of a running GPS.
+            screen.ComPort = "COM3";
+            screen.BaudRate = "9600";
+            Assert.Equal("COM3", screen.ComPort);
+            Assert.Equal("9600", screen.BaudRate);
+        }
+
+        [Fact]
         public void ServiceSettingsSaveCredentialsEnabledAndCommandTicksAndCancelDiscards()
         {
             IWebService basic = Service("Tracker Basic");
@@ -254,6 +266,15 @@ namespace Evvador.Tests
             actions = Find<ListView>(form, "lstActions");
             Assert.NotEqual(IntPtr.Zero, actions.Handle);
             actions.Items[0].Checked = false;
+
+            // Enter on a command opens its settings once, though the form previews the key too.
+            int opened = 0;
+            FakeView.Shown = delegate { opened++; };
+            View<ICommandConfigScreen>(typeof(CommandConfigScreenPresenter), typeof(FakeCommand));
+            actions.Items[0].Selected = true;
+            Message enter = Message.Create(actions.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero);
+            typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(actions, new object[] { enter });
+            Assert.Equal(1, opened);
             presenter.Save();
 
             Assert.True(basic.IsEnabled);
@@ -308,11 +329,14 @@ namespace Evvador.Tests
             FakeCommand view = View<ICommandConfigScreen>(typeof(CommandConfigScreenPresenter), typeof(FakeCommand)) as FakeCommand;
             ICommandConfigScreenObserver presenter = (ICommandConfigScreenObserver)view.Presenter;
             presenter.CommandInfo = command;
+            TimeSpan interval = command.ScheduleInterval;
             view.Uri = "not a uri";
+            view.ScheduleInterval = interval + TimeSpan.FromMinutes(5);
             presenter.Save();
             Assert.IsType<UriFormatException>(view.Error);
             Assert.False(view.Closed);
             Assert.Same(before, command.Uri);
+            Assert.Equal(interval, command.ScheduleInterval);
         }
     }
 }

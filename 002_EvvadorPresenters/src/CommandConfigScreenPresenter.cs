@@ -26,9 +26,8 @@ namespace Evvador.Presenters
 
 		public void Save()
 		{
-			m_commandInfo.ScheduleInterval = m_screen.ScheduleInterval;
-			// An invalid URI text is shown to the user after ScheduleInterval is already written,
-			// and the screen stays open.
+			// An invalid URI text is shown to the user, nothing is written, and the screen stays
+			// open.
 			try
 			{
 				m_commandInfo.Uri = new Uri( m_screen.Uri );
@@ -38,6 +37,7 @@ namespace Evvador.Presenters
 				CatchException( ex );
 				return;
 			}
+			m_commandInfo.ScheduleInterval = m_screen.ScheduleInterval;
 			m_screen.Close();
 		}
 

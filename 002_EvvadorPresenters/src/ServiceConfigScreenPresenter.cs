@@ -90,6 +90,9 @@ namespace Evvador.Presenters
                 }
 
                 TimerCallback cb = new TimerCallback(ProcessOAuthTimer);
+                // A new authorization replaces the polling of an earlier one.
+                if (m_timer != null)
+                    m_timer.Dispose();
                 m_timer = new Timer(cb, null, TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(4000));
             }
         }

@@ -87,7 +87,8 @@ namespace Evvador.WindowsMobile6.Standard
             }
             set
             {
-                cmbPort.SelectedItem = value;
+                // Selects the bound entry whose Key is value.
+                cmbPort.SelectedValue = value;
             }
         }
 
@@ -104,7 +105,7 @@ namespace Evvador.WindowsMobile6.Standard
             }
             set
             {
-                cmbBaud.SelectedItem = value as string;
+                cmbBaud.SelectedValue = value;
             }
         }
 

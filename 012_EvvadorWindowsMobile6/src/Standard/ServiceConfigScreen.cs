@@ -201,6 +201,9 @@ namespace Evvador.WindowsMobile6.Standard
                 if (this.SelectedCommand != null)
                 {
                     m_presenter.ConfigureCommand();
+                    // Handled here (the form previews keys), so the list's own KeyDown does not
+                    // configure the command a second time.
+                    e.Handled = true;
                 }
             }
         }
