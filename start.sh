@@ -25,4 +25,4 @@ export http_proxy=http://127.0.0.1:$PORT
 # it signs in to the web stand-in as alice (the program's own account) and fetches the page.
 export BROWSER="wget -q -O /dev/null --user=alice --password=wonderland"
 export MONO_IOMAP=all
-mono 012_EvvadorWindowsMobile6/src/$EDITION/bin/Debug/Evvador.$EDITION.exe
+mono Evvador.WindowsMobile6.$EDITION/bin/Debug/Evvador.$EDITION.exe

@@ -40,7 +40,7 @@ namespace Evvador.Tests
         public static Fakes Initialize()
         {
             Fakes fakes = new Fakes();
-            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../012_EvvadorWindowsMobile6/src/default.config");
+            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../default.config");
             fakes.Config = new ConfigDeserializer().Deserialize(new XmlTextReader(config));
             fakes.Config.RunStartupWizard = false;
             SimpleDependencyResolver resolver = new SimpleDependencyResolver();

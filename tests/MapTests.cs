@@ -44,7 +44,7 @@ namespace Evvador.Tests
         public MapTests()
         {
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", 8102);
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../012_EvvadorWindowsMobile6/src/default.config");
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../default.config");
             using (XmlTextReader reader = new XmlTextReader(file))
                 m_config.Config = new ConfigDeserializer().Deserialize(reader);
             FakeServices services = new FakeServices();

@@ -119,7 +119,7 @@ namespace Evvador.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
-            string plain = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../012_EvvadorWindowsMobile6/src/default.config"));
+            string plain = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../default.config"));
             File.WriteAllText(Path.Combine(dir, "plain.config"), plain.Replace("username=\"\" password=\"\" signature=\"SHA1\"", "username=\"alice\" password=\"wonderland\" signature=\"SHA1\""));
             ConfigManager configManager = new ConfigManager(Path.Combine(dir, "settings.config"), null, new WindowsMobile.CryptoProvider());
             configManager.Encrypt(Path.Combine(dir, "plain.config"), Path.Combine(dir, "settings.config"));
