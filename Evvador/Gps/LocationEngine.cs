@@ -195,7 +195,7 @@ namespace Evvador.Gps
                 else if (!m_location.IsNull)
                 {
                     m_location.Date = DateTime.Now;
-                    OnLocationChanged(new LocationChangedEventArgs((ILocation)m_location));
+                    OnLocationChanged(new LocationChangedEventArgs(m_location));
                 }
             }
             catch (Exception exc)
