@@ -28,9 +28,9 @@ namespace Evvador.Presenters
         public override void Initialize()
         {
             base.Initialize();
-            ContactFinder f = new ContactFinder();
+            ContactFinder finder = new ContactFinder();
             // A finder with no criteria set lists all contacts.
-            m_screen.Contacts = m_contactManager.FindContacts( f );
+            m_screen.Contacts = m_contactManager.FindContacts( finder );
         }
         #endregion
 
@@ -54,10 +54,10 @@ namespace Evvador.Presenters
         /// </summary>
         public void NameSearchChanged()
         {
-            ContactFinder f = new ContactFinder();
+            ContactFinder finder = new ContactFinder();
             // A fresh finder on every change means only the prefix filter applies.
-            f.NameStartsWith = m_screen.NameSearchText;
-            m_screen.Contacts = m_contactManager.FindContacts( f );
+            finder.NameStartsWith = m_screen.NameSearchText;
+            m_screen.Contacts = m_contactManager.FindContacts( finder );
         }
         #endregion
 

@@ -110,12 +110,10 @@ namespace Evvador.Presenters
             IMappingProvider provider = Config.MapProviders[providerKey];
 
             // The provider's type must have a constructor taking (Url, TileSize).
-            IMapService tempInstance = ReflectionUtility.CreateInstance<IMapService>(
+            return ReflectionUtility.CreateInstance<IMapService>(
                                                             provider.Assembly,
                                                             provider.Type,
                                                             new object[] { provider.Url, provider.TileSize } );
-            
-            return tempInstance;
         }
         #endregion
 
@@ -128,7 +126,7 @@ namespace Evvador.Presenters
             m_mapHandler.MapFinished += new MapEventHandler( Map_Finished );
         }
 
-        private void DeattachMapHandler()
+        private void DetachMapHandler()
         {
             // Removing a new delegate still works, because delegates are equal when their target
             // and method match.
@@ -180,7 +178,7 @@ namespace Evvador.Presenters
 
         public override void Dispose()
         {
-            DeattachMapHandler();
+            DetachMapHandler();
             m_locationEngine.RemoveObserver( this );
             m_configPublisher.RemoveObserver( this );
             m_contactManager.RemoveObserver( this );

@@ -113,14 +113,14 @@ namespace Evvador.Presenters
         private void CheckServiceIsAuthorized()
         {
             var info = WebService.AuthenticationInfo as OAuthAuthenticationInfo;
-            var acceessToken = m_OAuth.GetAccessToken(info, m_requestToken);
+            var accessToken = m_OAuth.GetAccessToken(info, m_requestToken);
 
             // Polling stops at the first non-null access token, whose token and secret are stored
             // on the service.
-            if(!acceessToken.IsNull)
+            if(!accessToken.IsNull)
             {
-                info.Token = acceessToken.Token;
-                info.Secret = acceessToken.Secret;
+                info.Token = accessToken.Token;
+                info.Secret = accessToken.Secret;
                 InitializeOAuthScreen();
                 m_timer.Dispose();
             }
