@@ -104,8 +104,7 @@ namespace Evvador
 
         private static long GetFileSize(string filename)
         {
-            FileInfo info = new FileInfo(filename);
-            return info.Length;
+            return new FileInfo(filename).Length;
         }
         
         private void UpdateConfig()

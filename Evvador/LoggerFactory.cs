@@ -42,8 +42,7 @@ namespace Evvador
 
         private static string GetLogFilePath(string fileName)
         {
-            string directoryPath = PathUtility.GetApplicationDirectory();
-            return Path.Combine(directoryPath, fileName);
+            return Path.Combine(PathUtility.GetApplicationDirectory(), fileName);
         }
     }
 }

@@ -23,9 +23,9 @@ namespace Evvador
         {
             foreach (Type presenter in m_presenters.Keys)
             {
-                Type aType = presenter.BaseType;
+                Type baseType = presenter.BaseType;
 
-                if (aType.GetGenericArguments()[0] == typeof(T))
+                if (baseType.GetGenericArguments()[0] == typeof(T))
                     return presenter;
             }
 
@@ -35,7 +35,7 @@ namespace Evvador
         private T getView<T>() where T : class, IView
         {
             Type presenterType = GetPresenterType<T>();
-            Type viewType = LookupPresenter(presenterType);
+            Type viewType = LookupViewType(presenterType);
             T view = CreateView<T>(viewType);
             AttachPresenter(presenterType, view);
             
@@ -51,11 +51,10 @@ namespace Evvador
 
         private T CreateView<T>(Type viewType) where T : IView
         {
-            T view = (T)Activator.CreateInstance(viewType);
-            return view;
+            return (T)Activator.CreateInstance(viewType);
         }
 
-        private Type LookupPresenter(Type presenterType)
+        private Type LookupViewType(Type presenterType)
         {
             if (m_presenters.ContainsKey(presenterType)) return m_presenters[presenterType];
             throw new Exception(string.Format("No form registered for [{0}]", presenterType.Name));
@@ -65,9 +64,7 @@ namespace Evvador
         {
             ConstructorInfo constructor = presenterType.GetConstructor(new Type[] { view.GetType() });
             if (constructor == null) throw new Exception(string.Format("No constructor with parameter ({0}) for {1}", view.GetType().Name, presenterType.Name));
-            object presenter = constructor.Invoke(new object[] { view });
-
-            return presenter as IPresenter;
+            return constructor.Invoke(new object[] { view }) as IPresenter;
         }
     }
 }
