@@ -51,7 +51,7 @@ namespace Evvador.Mapping
             // raises no events.
             if (m_remainingWorkItems > 0) return false;
 
-            this.OnStarted(new MapEventArgs(coord, zoom){});
+            this.OnStarted(new MapEventArgs(coord, zoom));
             
             m_coordinate = coord;
             m_zoom = zoom;
