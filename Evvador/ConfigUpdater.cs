@@ -117,8 +117,8 @@ namespace Evvador
 
             // number() compares numerically, so "10" counts as newer than "9". With a current
             // version of 3, only versions 4 and up are selected.
-            string prefix = string.Format("/updates/version[number(@num) > {0}]", m_configVersion);
-            XmlNodeList nodeList = myDoc.SelectNodes(prefix);
+            string xpath = string.Format("/updates/version[number(@num) > {0}]", m_configVersion);
+            XmlNodeList nodeList = myDoc.SelectNodes(xpath);
             VersionInfo compatibleVersion;
             ConfigUpdateFile updateFile;
             foreach (XmlNode node in nodeList)

@@ -61,9 +61,9 @@ namespace Evvador
         public override bool Equals(object obj)
         {
             if (ReferenceEquals(this, obj)) return true;
-            Coordinate tc = obj as Coordinate;
-            if (tc == null) return false;
-            return (Equals(this.m_latitude, tc.Latitude) && Equals(this.m_longitude, tc.Longitude));
+            Coordinate other = obj as Coordinate;
+            if (other == null) return false;
+            return (Equals(this.m_latitude, other.Latitude) && Equals(this.m_longitude, other.Longitude));
         }
 
         public override int GetHashCode()

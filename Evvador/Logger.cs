@@ -21,14 +21,12 @@ namespace Evvador
 
 		public void LogFormat(string format, params object[] args)
 		{
-			var msg = string.Format(format, args);
-			Log(msg);
+			Log(string.Format(format, args));
 		}
 
 		public void LogFormat(IFormatProvider provider, string format, params object[] args)
 		{
-			var msg = string.Format(provider, format, args);
-			Log(msg);
+			Log(string.Format(provider, format, args));
 		}
 
 		public void Log(string message)

@@ -9,22 +9,22 @@ namespace Evvador
 
     	public static int[] GetPixelVector(ICoordinate coord1, ICoordinate coord2, int tileSize, int degreePixels)
 		{
-			int[] i1 = GetPosition(coord1, tileSize, degreePixels );
-			int[] i2 = GetPosition(coord2, tileSize, degreePixels );
+			int[] position1 = GetPosition(coord1, tileSize, degreePixels );
+			int[] position2 = GetPosition(coord2, tileSize, degreePixels );
 
-			int x = i1[0]  - i2[0];
-			int y = i1[1] - i2[1];
+			int x = position1[0]  - position2[0];
+			int y = position1[1] - position2[1];
 
 			return new int[] {x, y};
 		}
 
 		private static int[] GetPosition(ICoordinate coord, int tileSize, int degreePixels)
 		{
-			int[] vt = GetTileXY(coord, tileSize, degreePixels);
-			int[] vp = GetPixelCoords(coord, tileSize, degreePixels);
+			int[] tileXY = GetTileXY(coord, tileSize, degreePixels);
+			int[] pixelXY = GetPixelCoords(coord, tileSize, degreePixels);
 
-			int x = tileSize * vt[0] + vp[0];
-			int y = tileSize * vt[1] + vp[1];
+			int x = tileSize * tileXY[0] + pixelXY[0];
+			int y = tileSize * tileXY[1] + pixelXY[1];
 
 			return new int[] { x, y};
 		}
@@ -91,36 +91,34 @@ namespace Evvador
 	        double pi = Math.PI;
 	        double latrads = lat * pi / 180;
 	        double fromtan = Math.Tan(latrads / 2.0 + pi / 4.0);
-	        double l = Math.Log(fromtan);
+	        double mercatorY = Math.Log(fromtan);
 	        double yOffset = degreeLonPixels / 2.0;
-	        double l1 = l * degreeLonPixels;
-	        double l2 = 1 / (2 * pi);
-	        double l3 = l1 * l2;
-	        double y = yOffset - l3;
+	        double scaledMercatorY = mercatorY * degreeLonPixels;
+	        double oneOverTwoPi = 1 / (2 * pi);
+	        double pixelsNorthOfEquator = scaledMercatorY * oneOverTwoPi;
+	        double y = yOffset - pixelsNorthOfEquator;
 	        double lonoff = lon * (pi / 180);
 	        double xOffset = degreeLatPixels / 2.0;
 	        double xdeg = degreeLatPixels / (2 * pi);
 	        double radsx = lonoff * xdeg;
 	        double x = xOffset + radsx;
-	        double[] val = new double[] {x, y};
-
-            return val;
+	        return new double[] {x, y};
         }
 
-        private static int ConvertToTile(double l, int tileSize)
+        private static int ConvertToTile(double pixelCoord, int tileSize)
         {
-	        int vari = (int) l;
+	        int pixel = (int) pixelCoord;
 	        int tile = 0;
-	        if (vari >= tileSize)
+	        if (pixel >= tileSize)
 	        {
-		        tile = vari / tileSize;
+		        tile = pixel / tileSize;
 	        }
 	        return tile;
         }
 
-        private static int ConvertToPixel(double l, int tileSize)
+        private static int ConvertToPixel(double pixelCoord, int tileSize)
         {
-	        int res = (int) l;
+	        int res = (int) pixelCoord;
 	        if (res >= tileSize)
 	        {
 		        res = res % tileSize;

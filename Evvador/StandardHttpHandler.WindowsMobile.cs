@@ -54,9 +54,9 @@ namespace Evvador
                     {
                         http.ContentType = "application/x-www-form-urlencoded";
                         http.ContentLength = requestInfo.Data.Length;
-                        Stream rr = http.GetRequestStream();
-                        rr.Write(requestInfo.Data, 0, requestInfo.Data.Length);
-                        rr.Close();
+                        Stream requestStream = http.GetRequestStream();
+                        requestStream.Write(requestInfo.Data, 0, requestInfo.Data.Length);
+                        requestStream.Close();
                     }
                     HttpWebResponse response = (HttpWebResponse)http.GetResponse();
                     Stream stream = response.GetResponseStream();
@@ -134,9 +134,9 @@ namespace Evvador
                     {
                         http.ContentType = "application/x-www-form-urlencoded";
                         http.ContentLength = requestInfo.Data.Length;
-                        Stream rr = http.GetRequestStream();
-                        rr.Write(requestInfo.Data, 0, requestInfo.Data.Length);
-                        rr.Close();
+                        Stream requestStream = http.GetRequestStream();
+                        requestStream.Write(requestInfo.Data, 0, requestInfo.Data.Length);
+                        requestStream.Close();
                     }
                     response = (HttpWebResponse)http.GetResponse();
                     // The raw response stream is handed back open. The response is not closed
@@ -146,8 +146,8 @@ namespace Evvador
                         return response.GetResponseStream();
                     }
                     System.Text.Encoding enc = System.Text.Encoding.GetEncoding(1252);
-                    StreamReader loResponseStream = new StreamReader(response.GetResponseStream(), enc);
-                    return loResponseStream.BaseStream;
+                    StreamReader responseReader = new StreamReader(response.GetResponseStream(), enc);
+                    return responseReader.BaseStream;
                 }
                 catch (Exception ex)
                 {

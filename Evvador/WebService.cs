@@ -85,8 +85,7 @@ namespace Evvador
                     sb.AppendFormat(CultureInfo.InvariantCulture, "{0}={1}&", param.Key, Uri.EscapeDataString(param.Value));
                 }
 
-                var data = enc.GetBytes(sb.ToString());
-                httpRequestInfo.Data = data;
+                httpRequestInfo.Data = enc.GetBytes(sb.ToString());
             }
 
             if (AuthenticationInfo is ChallengeResponseAuthentication)
@@ -118,9 +117,9 @@ namespace Evvador
             if (AuthenticationInfo is OAuthAuthenticationInfo)
             {
                 var authInfo = AuthenticationInfo as OAuthAuthenticationInfo;
-                var oAuthInfo = new OAuth();
+                var oAuth = new OAuth();
                 // Signed with the method the request is sent with.
-                url = oAuthInfo.GetUrl(url, authInfo.Consumerkey, authInfo.Consumersecret, httpMethod.ToString().ToUpper(), authInfo.Token, authInfo.Secret, authInfo.SignatureType);
+                url = oAuth.GetUrl(url, authInfo.Consumerkey, authInfo.Consumersecret, httpMethod.ToString().ToUpper(), authInfo.Token, authInfo.Secret, authInfo.SignatureType);
             }
         }
 

@@ -95,8 +95,8 @@ namespace Evvador
                 // in one try block. A RequestComplete subscriber that throws therefore also
                 // triggers RequestException.
                 requestInfo = WebService.GetHttpWebRequest(m_cmdInfo, GetCommandParameters());
-                Object myDeserializedObjList = handler.GetResponse<Object>(requestInfo, m_cmdInfo.StreamDeserializer);
-                OnRequestComplete(GetWebServiceEventArgs(myDeserializedObjList));
+                Object result = handler.GetResponse<Object>(requestInfo, m_cmdInfo.StreamDeserializer);
+                OnRequestComplete(GetWebServiceEventArgs(result));
             }
             catch (Exception e)
             {

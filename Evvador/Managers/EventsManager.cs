@@ -72,8 +72,8 @@ namespace Evvador.Managers
                 }
                 else
                 {
-                    IEventEntity oldLoc = m_events[evt.Name];
-                    OnEventUpdated(new EventsEventArgs(oldLoc));
+                    IEventEntity storedEvent = m_events[evt.Name];
+                    OnEventUpdated(new EventsEventArgs(storedEvent));
                 }
             }
         }

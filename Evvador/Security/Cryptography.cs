@@ -15,9 +15,7 @@ namespace Evvador.Security
             ASCIIEncoding encoder = new ASCIIEncoding();
 
             byte[] bytes = encoder.GetBytes(message);
-            byte[] bytResult = sha1.ComputeHash(bytes);
-
-            return GetAsHexString(bytResult);
+            return GetAsHexString(sha1.ComputeHash(bytes));
         }
 
         private static string GetAsHexString(byte[] bytes)
