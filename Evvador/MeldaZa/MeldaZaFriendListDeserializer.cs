@@ -13,9 +13,8 @@ namespace Evvador.MeldaZa
 
         public object Deserialize(Stream stream)
         {
-            CultureInfo ci = CultureInfo.InvariantCulture;
             // The invariant format makes '.' the decimal point whatever the device locale.
-            NumberFormatInfo nfi = (NumberFormatInfo)ci.GetFormat(typeof(NumberFormatInfo));
+            NumberFormatInfo nfi = (NumberFormatInfo)CultureInfo.InvariantCulture.GetFormat(typeof(NumberFormatInfo));
 
             StreamReader sr = new StreamReader(stream);
 
@@ -28,7 +27,7 @@ namespace Evvador.MeldaZa
 
                 while (!sr.EndOfStream)
                 {
-                    line = Convert.ToString(sr.ReadLine().Trim(), CultureInfo.InvariantCulture);
+                    line = sr.ReadLine().Trim();
 
                     if (line.Length > 0 && !line.Equals("|\"success\"|"))
                     {
@@ -38,10 +37,10 @@ namespace Evvador.MeldaZa
 
                         if (split.Length > 1 && split[1].Equals("person"))
                         {
-                            IPerson per = new Person();
+                            IPerson person = new Person();
 
-                            per.ID = split[0].Replace("\"", "").Trim();
-                            per.Name = split[5].Replace("\"", "").Trim();
+                            person.ID = split[0].Replace("\"", "").Trim();
+                            person.Name = split[5].Replace("\"", "").Trim();
 
                             double lat = double.Parse(split[3].Trim(), nfi);
                             double lon = double.Parse(split[2].Trim(), nfi);
@@ -59,13 +58,13 @@ namespace Evvador.MeldaZa
                             // epoch.
                             if (split[4].Trim().Length > 0)
                             {
-                                double d = double.Parse(split[4].Trim(), nfi);
-                                DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(d);
+                                double seconds = double.Parse(split[4].Trim(), nfi);
+                                DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(seconds);
 
-                                per.LastKnownLocation = new GpsLocation(coord, dt);
+                                person.LastKnownLocation = new GpsLocation(coord, dt);
                             }
 
-                            ret.Add(per);
+                            ret.Add(person);
                         }
                     }
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.IO;
-using System.Globalization;
 using Evvador.Interfaces;
 
 namespace Evvador.MeldaZa
@@ -18,7 +17,7 @@ namespace Evvador.MeldaZa
 
             while (!input.EndOfStream)
             {
-                string line = Convert.ToString(input.ReadLine().Trim(), CultureInfo.InvariantCulture);
+                string line = input.ReadLine().Trim();
                 // The |"success"| status line holds no data. Every other non-empty line adds one
                 // entry.
                 if (line.Length > 0 && !line.Equals("|\"success\"|"))

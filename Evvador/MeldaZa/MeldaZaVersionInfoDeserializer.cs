@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Globalization;
 using Evvador.Interfaces;
 
 namespace Evvador.MeldaZa
@@ -21,7 +20,7 @@ namespace Evvador.MeldaZa
                 {
                     // Each version line replaces the previous result, so the last one wins. With no
                     // such line, VersionInfo.Empty is returned.
-                    string line = Convert.ToString(sr.ReadLine().Trim(), CultureInfo.InvariantCulture);
+                    string line = sr.ReadLine().Trim();
                     if (line.Length > 0)
                     {
                         // A version line has at least two quoted fields separated by "," and
