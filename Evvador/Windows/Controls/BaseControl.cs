@@ -32,7 +32,7 @@ namespace Evvador.Windows.Controls
         {
             get
             {
-                return m_presenter as IPresenter;
+                return m_presenter;
             }
             set
             {

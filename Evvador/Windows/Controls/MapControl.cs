@@ -561,8 +561,8 @@ namespace Evvador.Windows.Controls
         /// </summary>
         private bool CanMoveLayers(int x, int y)
         {
-            return Math.Abs(x) < (int)(m_mapLayer.Width / 2) &&
-                Math.Abs(y) < (int)(m_mapLayer.Height / 2);
+            return Math.Abs(x) < m_mapLayer.Width / 2 &&
+                Math.Abs(y) < m_mapLayer.Height / 2;
         }
 
         /// <summary>

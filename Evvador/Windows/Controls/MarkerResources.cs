@@ -41,8 +41,8 @@ namespace Evvador.Windows.Controls
         /// <summary>
         /// Two 2-pixel border pens, red and blue; the callers decide which one a bubble uses.
         /// </summary>
-        private readonly Pen m_bubbleBorderPen1 = new Pen(System.Drawing.Color.Red, 2);
-        private readonly Pen m_bubbleBorderPen2 = new Pen(System.Drawing.Color.Blue, 2);
+        private readonly Pen m_redBubbleBorderPen = new Pen(System.Drawing.Color.Red, 2);
+        private readonly Pen m_blueBubbleBorderPen = new Pen(System.Drawing.Color.Blue, 2);
         private readonly Brush m_bubbleFillBrush = new SolidBrush(System.Drawing.Color.White);
 
         /// <summary>
@@ -100,20 +100,20 @@ namespace Evvador.Windows.Controls
             }
         }
 
-        public Pen BubbleBorderPen1
+        public Pen RedBubbleBorderPen
         {
             get
             {
-                return m_bubbleBorderPen1;
+                return m_redBubbleBorderPen;
             }
         }
 
 
-        public Pen BubbleBorderPen2
+        public Pen BlueBubbleBorderPen
         {
             get
             {
-                return m_bubbleBorderPen2;
+                return m_blueBubbleBorderPen;
             }
         }
 

@@ -37,8 +37,8 @@ namespace Evvador.Windows.Controls
 
         private Brush m_textBrush=MarkerResources.Instance.BubbleTextBrush;
         private Brush m_rectBrush=MarkerResources.Instance.BubbleFillBrush;
-        private Pen m_rectBorderPen1 = MarkerResources.Instance.BubbleBorderPen1;
-        private Pen m_rectBorderPen2 = MarkerResources.Instance.BubbleBorderPen2;
+        private Pen m_redRectBorderPen = MarkerResources.Instance.RedBubbleBorderPen;
+        private Pen m_blueRectBorderPen = MarkerResources.Instance.BlueBubbleBorderPen;
         private Pen m_whitePen=new Pen(Color.White, 3);
         
         //horizontal padding for text inside the bubble
@@ -245,11 +245,11 @@ namespace Evvador.Windows.Controls
                 // m_bubbleTail to the width. The border pen width is added once in both cases.
                 if (IsMarkerWithinVerticalBounds() && !IsMarkerWithinHorizontalBounds())//extend if stuck in top or bottom
                 {
-                    return (GetBubbleWidth() + (int)m_rectBorderPen1.Width + m_bubbleTail);
+                    return (GetBubbleWidth() + (int)m_redRectBorderPen.Width + m_bubbleTail);
                 }
                 else
                 {
-                    return (GetBubbleWidth() + (int)m_rectBorderPen1.Width);
+                    return (GetBubbleWidth() + (int)m_redRectBorderPen.Width);
                 }
             }
         }
@@ -283,11 +283,11 @@ namespace Evvador.Windows.Controls
                 // horizontal, so no height is added for it. Top, bottom and corners: the tail is
                 // vertical.
                 if (IsMarkerWithinBounds())
-                    return GetBubbleHeight() + m_bubbleTail + (int)m_rectBorderPen1.Width + m_pin.Height;
+                    return GetBubbleHeight() + m_bubbleTail + (int)m_redRectBorderPen.Width + m_pin.Height;
                 else if (IsMarkerWithinVerticalBounds() && !IsMarkerWithinHorizontalBounds())//extend if stuck in top or bottom
-                    return GetBubbleHeight() + (int)m_rectBorderPen1.Width;
+                    return GetBubbleHeight() + (int)m_redRectBorderPen.Width;
                 else
-                    return GetBubbleHeight() + m_bubbleTail + (int)m_rectBorderPen1.Width;
+                    return GetBubbleHeight() + m_bubbleTail + (int)m_redRectBorderPen.Width;
             }
         }
 
@@ -353,11 +353,11 @@ namespace Evvador.Windows.Controls
 
             g.FillRectangle(m_rectBrush, rect);
             g.FillPolygon(m_rectBrush, triangle);
-            g.DrawRectangle(m_rectBorderPen1, rect);
+            g.DrawRectangle(m_redRectBorderPen, rect);
             // The white line hides the border where the tail joins the bubble.
             g.DrawLine(m_whitePen, triangle[1].X, triangle[1].Y, triangle[2].X, triangle[2].Y);
-            g.DrawLine(m_rectBorderPen1, triangle[0].X, triangle[0].Y, triangle[1].X, triangle[1].Y);
-            g.DrawLine(m_rectBorderPen1, triangle[0].X, triangle[0].Y, triangle[2].X, triangle[2].Y);
+            g.DrawLine(m_redRectBorderPen, triangle[0].X, triangle[0].Y, triangle[1].X, triangle[1].Y);
+            g.DrawLine(m_redRectBorderPen, triangle[0].X, triangle[0].Y, triangle[2].X, triangle[2].Y);
 
             int x = rect.Left + m_textHorizontalPadding;
             int y = rect.Top + m_textVerticalPadding;
@@ -380,7 +380,7 @@ namespace Evvador.Windows.Controls
             //right vertex of triangle
             Point vertexBC = Point.Empty;
             //upperleft corner of rect
-            Point point = Point.Empty;
+            Point bubbleOrigin = Point.Empty;
 
             int bubbleWidth = GetBubbleWidth();
             int bubbleHeight = GetBubbleHeight();
@@ -391,7 +391,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(Width / 2, Height - m_pin.Height);
                 vertexBL = new Point(vertexUC.X - 4, vertexUC.Y - m_bubbleTail);
                 vertexBC = new Point(vertexUC.X + 4, vertexUC.Y - m_bubbleTail);
-                point = new Point(Width / 2 - bubbleWidth / 2, Height - m_pin.Height - m_bubbleTail - bubbleHeight);
+                bubbleOrigin = new Point(Width / 2 - bubbleWidth / 2, Height - m_pin.Height - m_bubbleTail - bubbleHeight);
             }
                 //stuck on the left side
             else if (m_location.X < 0 && this.IsMarkerWithinVerticalBounds())
@@ -399,7 +399,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(0, Height / 2);
                 vertexBL = new Point(m_bubbleTail, vertexUC.Y - 4);
                 vertexBC = new Point(m_bubbleTail, vertexUC.Y + 4);
-                point = new Point(vertexBL.X, 0);
+                bubbleOrigin = new Point(vertexBL.X, 0);
             }
                 //stuck on the top
             else if (this.IsMarkerWithinHorizontalBounds() && m_location.Y < 0)
@@ -407,7 +407,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(Width / 2, 0);
                 vertexBL = new Point(vertexUC.X - 4, vertexUC.Y + m_bubbleTail);
                 vertexBC = new Point(vertexUC.X + 4, vertexUC.Y + m_bubbleTail);
-                point = new Point(0, vertexBL.Y);
+                bubbleOrigin = new Point(0, vertexBL.Y);
             }
                 //top left corner
             else if (m_location.X < 0 && m_location.Y < 0)
@@ -415,7 +415,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(0, 0);
                 vertexBL = new Point(0, vertexUC.Y + m_bubbleTail);
                 vertexBC = new Point(vertexUC.X + 8, vertexUC.Y + m_bubbleTail);
-                point = new Point(vertexBL.X, vertexBL.Y);
+                bubbleOrigin = new Point(vertexBL.X, vertexBL.Y);
             }
                 //top right corner
             else if (m_location.X > m_ownerWidth && m_location.Y < 0)
@@ -423,7 +423,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(Width, 0);
                 vertexBL = new Point(vertexUC.X - 8, vertexUC.Y + m_bubbleTail);
                 vertexBC = new Point(vertexUC.X, vertexBL.Y);
-                point = new Point(0, vertexBL.Y);
+                bubbleOrigin = new Point(0, vertexBL.Y);
             }
                 //stuck on the right side
             else if (m_location.X > m_ownerWidth && this.IsMarkerWithinVerticalBounds())
@@ -431,7 +431,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(Width, Height / 2);
                 vertexBL = new Point(vertexUC.X - m_bubbleTail, vertexUC.Y - 4);
                 vertexBC = new Point(vertexBL.X, vertexUC.Y + 4);
-                point = new Point(0, 0);
+                bubbleOrigin = new Point(0, 0);
             }
                 //bottom left corner
             else if (m_location.X < 0 && m_location.Y > m_ownerHeight)
@@ -439,7 +439,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(0, Height);
                 vertexBL = new Point(0, vertexUC.Y - m_bubbleTail);
                 vertexBC = new Point(vertexBL.X + 8, vertexBL.Y);
-                point = new Point(0, 0);
+                bubbleOrigin = new Point(0, 0);
             }
                 //stuck on the bottom
             else if (this.IsMarkerWithinHorizontalBounds() && m_location.Y > m_ownerHeight)
@@ -447,7 +447,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(Width / 2, Height);
                 vertexBL = new Point(vertexUC.X - 4, vertexUC.Y - m_bubbleTail);
                 vertexBC = new Point(vertexUC.X + 4, vertexBL.Y);
-                point = new Point(vertexUC.X - bubbleWidth / 2, vertexBL.Y - bubbleHeight);
+                bubbleOrigin = new Point(vertexUC.X - bubbleWidth / 2, vertexBL.Y - bubbleHeight);
             }
                 //bottom right corner
             else if (m_location.X > m_ownerWidth && m_location.Y > m_ownerHeight)
@@ -455,7 +455,7 @@ namespace Evvador.Windows.Controls
                 vertexUC = new Point(Width, Height);
                 vertexBL = new Point(vertexUC.X - 8, vertexUC.Y - m_bubbleTail);
                 vertexBC = new Point(vertexUC.X, vertexBL.Y);
-                point = new Point(vertexUC.X - bubbleWidth, vertexBL.Y - bubbleHeight);
+                bubbleOrigin = new Point(vertexUC.X - bubbleWidth, vertexBL.Y - bubbleHeight);
             }
 
             // Order is tip first, then the two base points.
@@ -464,7 +464,7 @@ namespace Evvador.Windows.Controls
             triangle[1] = vertexBL;
             triangle[2] = vertexBC;
 
-            rect = new Rectangle(point.X, point.Y, bubbleWidth, bubbleHeight);
+            rect = new Rectangle(bubbleOrigin.X, bubbleOrigin.Y, bubbleWidth, bubbleHeight);
         }
 
         private Font GetBubbleTextFont()

@@ -149,9 +149,7 @@ namespace Evvador.Windows.Controls
 
             // Only the width follows the text: measured width plus the right text padding. The
             // height is left unchanged.
-            int width = (int)stringSize.Width + AppearanceOptions.Instance.TextPadding.Right;
-
-            this.Width = width;
+            this.Width = (int)stringSize.Width + AppearanceOptions.Instance.TextPadding.Right;
         }
 
 

@@ -25,8 +25,8 @@ namespace Evvador.Windows.Controls
         Font m_fontSmall = MarkerResources.Instance.BubbleFontSmall;
         Brush m_textBrush = MarkerResources.Instance.BubbleTextBrush;
         Brush m_rectBrush = MarkerResources.Instance.BubbleFillBrush;
-        Pen m_rectBorderPen1 = MarkerResources.Instance.BubbleBorderPen1;
-        Pen m_rectBorderPen2 = MarkerResources.Instance.BubbleBorderPen2;
+        Pen m_redRectBorderPen = MarkerResources.Instance.RedBubbleBorderPen;
+        Pen m_blueRectBorderPen = MarkerResources.Instance.BlueBubbleBorderPen;
         Pen m_whitePen = new Pen(Color.White, 3.0F);
 
         Control m_owner;
@@ -83,13 +83,11 @@ namespace Evvador.Windows.Controls
         Size GetRectangleSize()
         {
             Size size = GetBubbleTextSize();
-            float borderThickness = m_rectBorderPen1.Width;
+            float borderThickness = m_redRectBorderPen.Width;
 
-            Size rectSize = new Size(
+            return new Size(
                 (size.Width + (2 * m_textHorizontalPadding) + (2 * (int)borderThickness)),
                 (size.Height + (2 * m_textVerticalPadding) + (2 * (int)borderThickness)));
-
-            return rectSize;
         }
 
         /// <summary>
@@ -317,8 +315,7 @@ namespace Evvador.Windows.Controls
 
                 // Local time is used. A Date later than now gives negative minutes and lands in
                 // the first branch.
-                DateTime now = DateTime.Now;
-                TimeSpan elapsedTime = now.Subtract(m_person.LastKnownLocation.Date);
+                TimeSpan elapsedTime = DateTime.Now.Subtract(m_person.LastKnownLocation.Date);
 
                 // {0:0} rounds, so 59.6 minutes shows "60mi ago" and 90 minutes (1.5 h) shows "2hr
                 // ago". From 30 days on, the short date is shown instead.
@@ -396,62 +393,62 @@ namespace Evvador.Windows.Controls
         }
 
         /// <summary>
-        /// p1 is the tail tip, p2/p3 form an 8-pixel base m_bubbleTail away, and p4 is the bubble's
-        /// top-left. For Left and Top, the bubble starts after the tail.
+        /// tip is the tail tip, baseStart and baseEnd form an 8-pixel base m_bubbleTail away, and
+        /// bubbleOrigin is the bubble's top-left. For Left and Top, the bubble starts after the tail.
         /// </summary>
         void GetBubbleShapes(out Point[] triangle, out Rectangle rect)
         {
-            Point p1 = Point.Empty;
-            Point p2 = Point.Empty;
-            Point p3 = Point.Empty;
-            Point p4 = Point.Empty;
+            Point tip = Point.Empty;
+            Point baseStart = Point.Empty;
+            Point baseEnd = Point.Empty;
+            Point bubbleOrigin = Point.Empty;
 
             int rectWidth = m_rectSize.Width;
             int rectHeight = m_rectSize.Height;
 
             if (m_pointerPosition == PointerPosition.Bottom)
             {
-                p1 = new Point((this.Width / 2), this.Height);
+                tip = new Point((this.Width / 2), this.Height);
                 if (IsPinVisible())
-                    p1.Offset(0, - m_pin.Height);
+                    tip.Offset(0, - m_pin.Height);
 
-                p2 = new Point(p1.X - 4, p1.Y - m_bubbleTail);
-                p3 = new Point(p1.X + 4, p1.Y - m_bubbleTail);
-                p4 = new Point(0, 0);
+                baseStart = new Point(tip.X - 4, tip.Y - m_bubbleTail);
+                baseEnd = new Point(tip.X + 4, tip.Y - m_bubbleTail);
+                bubbleOrigin = new Point(0, 0);
             }
             else if (m_pointerPosition == PointerPosition.Left)
             {
-                p1 = new Point(0, (this.Height / 2));
+                tip = new Point(0, (this.Height / 2));
                 if (IsPinVisible())
-                    p1.Offset(m_pin.Width, 0);
+                    tip.Offset(m_pin.Width, 0);
 
-                p2 = new Point(p1.X + m_bubbleTail, p1.Y - 4);
-                p3 = new Point(p1.X + m_bubbleTail, p1.Y + 4);
-                p4 = new Point(p2.X, 0);
+                baseStart = new Point(tip.X + m_bubbleTail, tip.Y - 4);
+                baseEnd = new Point(tip.X + m_bubbleTail, tip.Y + 4);
+                bubbleOrigin = new Point(baseStart.X, 0);
             }
             else if (m_pointerPosition == PointerPosition.Top)
             {
-                p1 = new Point((this.Width / 2), 0);
+                tip = new Point((this.Width / 2), 0);
                 if (IsPinVisible())
-                    p1.Offset(0, m_pin.Height);
+                    tip.Offset(0, m_pin.Height);
 
-                p2 = new Point(p1.X - 4, p1.Y + m_bubbleTail);
-                p3 = new Point(p1.X + 4, p1.Y + m_bubbleTail);
-                p4 = new Point(0, p2.Y);
+                baseStart = new Point(tip.X - 4, tip.Y + m_bubbleTail);
+                baseEnd = new Point(tip.X + 4, tip.Y + m_bubbleTail);
+                bubbleOrigin = new Point(0, baseStart.Y);
             }
             else if (m_pointerPosition == PointerPosition.Right)
             {
-                p1 = new Point(this.Width, (this.Height / 2));
+                tip = new Point(this.Width, (this.Height / 2));
                 if (IsPinVisible())
-                    p1.Offset(-m_pin.Width, 0);
+                    tip.Offset(-m_pin.Width, 0);
 
-                p2 = new Point(p1.X - m_bubbleTail, p1.Y - 4);
-                p3 = new Point(p2.X, p1.Y + 4);
-                p4 = new Point(0, 0);
+                baseStart = new Point(tip.X - m_bubbleTail, tip.Y - 4);
+                baseEnd = new Point(baseStart.X, tip.Y + 4);
+                bubbleOrigin = new Point(0, 0);
             }
 
-            triangle = new Point[] { p1, p2, p3 };
-            rect = new Rectangle(p4.X, p4.Y, rectWidth, rectHeight);
+            triangle = new Point[] { tip, baseStart, baseEnd };
+            rect = new Rectangle(bubbleOrigin.X, bubbleOrigin.Y, rectWidth, rectHeight);
         }
 
         void DrawBubble(Graphics g)
@@ -465,7 +462,7 @@ namespace Evvador.Windows.Controls
             g.FillRectangle(m_rectBrush, rect);
             g.FillPolygon(m_rectBrush, triangle);
 
-            Pen rectBorderPen = IsLocationPrecise() ? m_rectBorderPen1 : m_rectBorderPen2;
+            Pen rectBorderPen = IsLocationPrecise() ? m_redRectBorderPen : m_blueRectBorderPen;
 
             g.DrawLine(rectBorderPen, rect.X, rect.Y, rect.X + rect.Width, rect.Y);
             g.DrawLine(rectBorderPen, rect.X, rect.Y, rect.X, rect.Y + rect.Height);

@@ -139,9 +139,9 @@ namespace Evvador.WindowsMobile.Controls
                 // name drawn at X = 4 puts it at 68.
                 rc.X += size.Width + DRAW_OFFSET;
 
-                string s = string.Format("- {0}", GetLocationInfo(person.LastKnownLocation));
+                string locationText = string.Format("- {0}", GetLocationInfo(person.LastKnownLocation));
 
-                e.Graphics.DrawString(s, e.Font, foreBrush, rc);
+                e.Graphics.DrawString(locationText, e.Font, foreBrush, rc);
 
                 // The separator lies on Bounds.Bottom, the top row of the next item, which
                 // DrawBackground leaves unpainted.
@@ -163,21 +163,20 @@ namespace Evvador.WindowsMobile.Controls
 
             if (!m_locationEngine.Location.IsNull)
             {
-                double d = GeoMath.Distance(location.Coordinate, m_locationEngine.Location.Coordinate, DistanceUnits.Meters);
-                if (d < 1000)
+                double distance = GeoMath.Distance(location.Coordinate, m_locationEngine.Location.Coordinate, DistanceUnits.Meters);
+                if (distance < 1000)
                 {
                     // Invariant culture keeps '.' as the decimal mark; 850.25 m gives "850.3m ".
-                    info.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}m ", d);
+                    info.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}m ", distance);
                 }
                 else
                 {
                     // From 1000 m upwards it switches to kilometres; 2345 m gives "2.3km ".
-                    info.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}km ", d / 1000);
+                    info.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0:0.#}km ", distance / 1000);
                 }
             }
 
-            DateTime time = DateTime.Now;
-            TimeSpan ts = time.Subtract(location.Date);
+            TimeSpan ts = DateTime.Now.Subtract(location.Date);
 
             if (ts.TotalMinutes < 60)
             {
@@ -205,9 +204,7 @@ namespace Evvador.WindowsMobile.Controls
         private Color BackgroundImageColor(Image image)
         {
             Bitmap bitmap = new System.Drawing.Bitmap(image);
-            Color backImageColor = bitmap.GetPixel(0, 0);
-
-            return backImageColor;
+            return bitmap.GetPixel(0, 0);
         }
 
 
