@@ -44,8 +44,8 @@ namespace Evvador.Services
 
         private static void CommandInvoker(Object o)
         {
-            WebServiceCommand itm = (WebServiceCommand) o;
-            itm.Execute();
+            WebServiceCommand command = (WebServiceCommand) o;
+            command.Execute();
         }
 
 
@@ -59,37 +59,37 @@ namespace Evvador.Services
         public void Invoke(WebServiceCommandArgs e, WebServiceEventHandler CompleteCallback,
                            WebServiceEventHandler ExceptionCallback, WebServiceCommandFinder finder)
         {
-            WebServiceCommand item;
-            foreach (IWebServiceCommandInfo itm in FindCommands(finder))
+            WebServiceCommand command;
+            foreach (IWebServiceCommandInfo cmdInfo in FindCommands(finder))
             {
-                if (itm.IsEnabled && CanInvoke(itm, e))
+                if (cmdInfo.IsEnabled && CanInvoke(cmdInfo, e))
                 {
-                    item = CreateCommand(itm);
+                    command = CreateCommand(cmdInfo);
 
                     // Throwing here ends this pass, so later commands of the service are not
                     // queued.
-                    if (item.IsNull)
+                    if (command.IsNull)
                     {
-                        throw new Exception(string.Format("WebService Command {0} not found", itm.CommandType));
+                        throw new Exception(string.Format("WebService Command {0} not found", cmdInfo.CommandType));
                     }
 
 
                     // Handlers run in the order added: the invoker's own event fires before the
                     // caller's callback.
-                    item.RequestComplete += new WebServiceEventHandler(RequestComplete);
-                    item.RequestComplete += CompleteCallback;
-                    item.RequestException += ExceptionCallback;
+                    command.RequestComplete += new WebServiceEventHandler(RequestComplete);
+                    command.RequestComplete += CompleteCallback;
+                    command.RequestException += ExceptionCallback;
 
                     // The interval in CanInvoke runs from this queue time, not from when the
                     // request finished.
-                    item.Queued = DateTime.Now;
-                    item.Args = e;
+                    command.Queued = DateTime.Now;
+                    command.Args = e;
 
                     // Pushed before it is queued, so the next pass throttles against it even if it
                     // has not run yet.
-                    m_commands.Push(item);
+                    m_commands.Push(command);
 
-                    ThreadPool.QueueUserWorkItem(dynamicInvokeShim, item);
+                    ThreadPool.QueueUserWorkItem(dynamicInvokeShim, command);
                 }
             }
         }
@@ -127,8 +127,7 @@ namespace Evvador.Services
             {
                 case "webservicereversegeocodecommand":
                 case "webservicepostcommand":
-                    ILocation location = e.Location;
-                    result &= !location.Equals(Location.Empty);
+                    result &= !e.Location.Equals(Location.Empty);
                     // Distance is in miles, so Radius is too. With Radius 0.5 and 0.3 miles moved,
                     // the command is skipped.
                     double dist = GeoMath.Distance(lastCmd.Args.Location.Coordinate, e.Location.Coordinate,

@@ -48,10 +48,10 @@ namespace Evvador.Services
         {
         }
 
-        public WebServiceScheduler(IConfigEventPublisher configPublisher, ILocationEngine gpsEngine)
+        public WebServiceScheduler(IConfigEventPublisher configPublisher, ILocationEngine locationEngine)
         {
             this.m_configPublisher = configPublisher;
-            this.m_locationEngine = gpsEngine;
+            this.m_locationEngine = locationEngine;
             AttachPublishers();
             // Started last, so the first tick already has observers attached.
             StartTimer();
@@ -76,9 +76,8 @@ namespace Evvador.Services
 
         private void StartTimer()
         {
-            TimerCallback tc = new TimerCallback(ProcessTimer);
             // First tick after 1 second, then every 1000 ms.
-            m_timer = new Timer(tc, null, TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(1000));
+            m_timer = new Timer(new TimerCallback(ProcessTimer), null, TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(1000));
         }
 
 
@@ -90,21 +89,21 @@ namespace Evvador.Services
 
         private void InvokeServices(WebServiceCommandFinder finder)
         {
-            WebServiceCommandArgs a;
+            WebServiceCommandArgs args;
             // The timer and MapChanged (called from the map's thread) both run passes; one at a
             // time, so an invoker's history is never read while another pass adds to it.
             lock (m_invokers.SyncRoot)
             {
-                foreach (WebServiceInvoker itm in m_invokers.Values)
+                foreach (WebServiceInvoker invoker in m_invokers.Values)
                 {
                     // New args for each invoker, because commands keep their Args as history for
                     // later distance checks.
-                    a = new WebServiceCommandArgs();
-                    a.Location = m_location;
-                    a.MapInfo = m_mapInfo;
+                    args = new WebServiceCommandArgs();
+                    args.Location = m_location;
+                    args.MapInfo = m_mapInfo;
                     // Passes the delegates as they are now. Observers added later are not attached
                     // to commands already queued.
-                    itm.Invoke(a, WebServiceInvoked, WebServiceException, finder);
+                    invoker.Invoke(args, WebServiceInvoked, WebServiceException, finder);
                 }
             }
         }
@@ -118,29 +117,29 @@ namespace Evvador.Services
 
         private void UpdateInvokers(IConfig config)
         {
-            WebServiceInvoker exists, nInvoker;
-            foreach (IWebService itm in config.WebServices.Values)
+            WebServiceInvoker existingInvoker, newInvoker;
+            foreach (IWebService webService in config.WebServices.Values)
             {
-                if (itm.IsEnabled)
+                if (webService.IsEnabled)
                 {
-                    if (m_invokers.ContainsKey(itm.Name))
+                    if (m_invokers.ContainsKey(webService.Name))
                     {
-                        exists = m_invokers[itm.Name];
+                        existingInvoker = m_invokers[webService.Name];
                         // The existing invoker is reused so its history keeps throttling across
                         // config reloads.
-                        exists.WebService = itm;
+                        existingInvoker.WebService = webService;
                     }
                     else
                     {
-                        nInvoker = new WebServiceInvoker(itm);
-                        m_invokers.Add(itm.Name, nInvoker);
+                        newInvoker = new WebServiceInvoker(webService);
+                        m_invokers.Add(webService.Name, newInvoker);
                     }
                 }
-                else if (m_invokers.ContainsKey(itm.Name))
+                else if (m_invokers.ContainsKey(webService.Name))
                 {
                     // Removing drops that invoker's history. A re-enabled service starts with no
                     // previous command.
-                    m_invokers.Remove(itm.Name);
+                    m_invokers.Remove(webService.Name);
                 }
             }
             // A service deleted from the config loses its invoker too.
