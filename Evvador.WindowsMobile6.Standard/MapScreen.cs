@@ -65,8 +65,8 @@ namespace Evvador.WindowsMobile6.Standard
 
 			miniMapControl.SetBorderColor(Color.DarkGray);
 			// Touching the mini map in any way ends tracking and clears the notifications.
-			miniMapControl.Maximized += (e, f) => { EndTracking(); };
-			miniMapControl.Click += (e, f) => { EndTracking(); };
+			miniMapControl.Maximized += (sender, e) => { EndTracking(); };
+			miniMapControl.Click += (sender, e) => { EndTracking(); };
 			// Under Mono a hidden control has no handle and so never asks for Invoke: the mini map's
 			// handle is made here, inside the form's, so that its tiles and markers are drawn on
 			// this thread.
@@ -113,16 +113,16 @@ namespace Evvador.WindowsMobile6.Standard
 				return;
 			}
 			
-			ICoordinate C = location.Coordinate;
+			ICoordinate coordinate = location.Coordinate;
 			// A null coordinate empties the position area instead of showing a stale value.
-			if (C.IsNull)
+			if (coordinate.IsNull)
 			{
 				notificationAreaPosition.Clear();
 				return;
 			}
 			
 			// Shows at most two decimals, e.g. 51.5074, -0.1278 gives "51.51,-0.13".
-			string message = string.Format("{0:0.##},{1:0.##}", C.Latitude, C.Longitude);
+			string message = string.Format("{0:0.##},{1:0.##}", coordinate.Latitude, coordinate.Longitude);
 			notificationAreaPosition.AddMessage(message, TimeSpan.Zero);
 		}
 

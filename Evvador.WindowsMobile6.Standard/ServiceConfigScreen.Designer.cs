@@ -169,7 +169,7 @@ namespace Evvador.WindowsMobile6.Standard
             this.lstActions.Size = new System.Drawing.Size(171, 136);
             this.lstActions.TabIndex = 6;
             this.lstActions.View = System.Windows.Forms.View.Details;
-            this.lstActions.KeyDown += new System.Windows.Forms.KeyEventHandler(this.lstServices_KeyDown);
+            this.lstActions.KeyDown += new System.Windows.Forms.KeyEventHandler(this.lstActions_KeyDown);
             // 
             // columnHeader1
             // 

@@ -213,7 +213,7 @@ namespace Evvador.WindowsMobile6.Standard
             this.m_presenter.AuthorizeService();
         }
 
-        private void lstServices_KeyDown(object sender, KeyEventArgs e)
+        private void lstActions_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Enter)
             {

@@ -54,8 +54,7 @@ namespace Evvador.WindowsMobile6.Standard
 		{
 			System.Version version = Assembly2.GetEntryAssembly().GetName().Version;
 			// Copies the entry assembly's four version parts in order.
-			VersionInfo ver = new VersionInfo(version.Major, version.Minor, version.Build, version.Revision);
-			return ver;
+			return new VersionInfo(version.Major, version.Minor, version.Build, version.Revision);
 		}
 	}
 }
