@@ -10,25 +10,25 @@ namespace Evvador.Ask
         #region IStreamDeserializer Members
         public object Deserialize(Stream stream)
         {
-            StreamReader r = new StreamReader(stream);
+            StreamReader reader = new StreamReader(stream);
 
             XmlDocument doc = new XmlDocument();
             // With no resolver, external DTDs and entities named in the reply are not fetched.
             doc.XmlResolver = null;
-            doc.Load(r);
-            r.Close();
+            doc.Load(reader);
+            reader.Close();
 
             IList<IAddress> result = new List<IAddress>();
 
             // Only the first Match anywhere in the reply is used; later matches are ignored.
-            XmlNode m = doc.SelectSingleNode("//Match");
-            if (m != null)
+            XmlNode match = doc.SelectSingleNode("//Match");
+            if (match != null)
             {
-                IAddress na = new Address();
+                IAddress address = new Address();
 
-                na.Street = m.SelectSingleNode("Addr").InnerText;
+                address.Street = match.SelectSingleNode("Addr").InnerText;
 
-                result.Add(na);
+                result.Add(address);
             }
 
             // An empty list, never null, when nothing matched.
