@@ -25,32 +25,27 @@ namespace Evvador.Yahoo
             // NullReferenceException.
             foreach (XmlNode node in nodes)
             {
-                Address a = new Address();
+                Address address = new Address();
 
-                string streetString = node.SelectSingleNode("lcl:Address", nsmgr).InnerText;
-                a.Street = streetString;
+                address.Street = node.SelectSingleNode("lcl:Address", nsmgr).InnerText;
 
-                string cityString = node.SelectSingleNode("lcl:City", nsmgr).InnerText;
-                a.City = cityString;
+                address.City = node.SelectSingleNode("lcl:City", nsmgr).InnerText;
 
 
-                string stateString = node.SelectSingleNode("lcl:State", nsmgr).InnerText;
-                a.State = stateString;
+                address.State = node.SelectSingleNode("lcl:State", nsmgr).InnerText;
 
-                string countryString = node.SelectSingleNode("lcl:Country", nsmgr).InnerText;
-                a.Country = countryString;
+                address.Country = node.SelectSingleNode("lcl:Country", nsmgr).InnerText;
 
-                string zipString = node.SelectSingleNode("lcl:Zip", nsmgr).InnerText;
-                a.Zip = zipString;
+                address.Zip = node.SelectSingleNode("lcl:Zip", nsmgr).InnerText;
 
 
                 string latitude = node.SelectSingleNode("lcl:Latitude", nsmgr).InnerText;
                 string longitude = node.SelectSingleNode("lcl:Longitude", nsmgr).InnerText;
                 // Coordinates are dotted decimals whatever the device's culture; bad text throws
                 // and ends the whole read.
-                a.Shape = new CoordinatePoint(Convert.ToDouble(latitude, CultureInfo.InvariantCulture), Convert.ToDouble(longitude, CultureInfo.InvariantCulture));
+                address.Shape = new CoordinatePoint(Convert.ToDouble(latitude, CultureInfo.InvariantCulture), Convert.ToDouble(longitude, CultureInfo.InvariantCulture));
 
-                addresses.Add(a);
+                addresses.Add(address);
             }
             return addresses;
         }

@@ -29,8 +29,7 @@ namespace Evvador.Yahoo
                   Address address = new Address();
                   address.Shape = new CoordinatePoint(Convert.ToDouble(latitude, CultureInfo.InvariantCulture), Convert.ToDouble(longitude, CultureInfo.InvariantCulture));
 
-                  string title = node.SelectSingleNode("lcl:Title", nsmgr).InnerText;
-                  address.Name = title;
+                  address.Name = node.SelectSingleNode("lcl:Title", nsmgr).InnerText;
 
                   addresses.Add(address);
               }
