@@ -18,17 +18,17 @@ namespace Evvador.Microsoft
 			for (int i = 17 - zoom; i > 0; i--)
 			{
 				// X bit adds 1, Y bit adds 2: tileX 3, tileY 1, zoom 15 gives "13".
-				char d = '0';
+				char digit = '0';
 				int mask = 1 << (i - 1);
 				if ((tileX & mask) != 0)
-					d++;
+					digit++;
 				if ((tileY & mask) != 0)
 				{
-					d++;
-					d++;
+					digit++;
+					digit++;
 				}
 
-				code.Append(d);
+				code.Append(digit);
 			}
 
 			return m_uri.Replace("{0}", code.ToString());
