@@ -16,9 +16,9 @@ namespace Evvador.OpenStreetMap {
 
         protected override String GetTileUri(int tileX, int tileY, int zoom) {
             // Inverted zoom numbering: zoom 5 fills {z} with 12.
-            string s = m_uri.Replace("{z}", (17 - zoom).ToString());
-            s = s.Replace("{x}", tileX.ToString());
-            return s.Replace("{y}", tileY.ToString());
+            string tileUri = m_uri.Replace("{z}", (17 - zoom).ToString());
+            tileUri = tileUri.Replace("{x}", tileX.ToString());
+            return tileUri.Replace("{y}", tileY.ToString());
         }
     }
 }
