@@ -21,14 +21,6 @@ namespace Evvador.Tests
             }
         }
 
-        private static string SourceFile(string relative)
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Evvador.sln")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            return Path.Combine(dir, relative);
-        }
-
         [Fact]
         public void FirstStartLoadsTheEncryptedDefaultSettingsAndQuitTearsDownOnce()
         {
@@ -36,7 +28,7 @@ namespace Evvador.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             Environment.SetEnvironmentVariable("EVVADOR_PHONE", Path.Combine(home, "Phone"));
             new ConfigManager(null, null, new CryptoProvider()).Encrypt(
-                SourceFile("default.config"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../default.config"),
                 Path.Combine(PathUtility.GetApplicationDirectory(), "default.config"));
 
             TestShell shell = new TestShell();

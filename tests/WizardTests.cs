@@ -101,11 +101,8 @@ namespace Evvador.Tests
 
         public WizardTests()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Evvador.sln")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
             m_config = new ConfigManager(m_file, null, new CryptoProvider());
-            m_config.Encrypt(Path.Combine(dir, "default.config"), m_file);
+            m_config.Encrypt(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../default.config"), m_file);
 
             SimpleDependencyResolver resolver = new SimpleDependencyResolver();
             IoC.Initialize(resolver);
